@@ -1,0 +1,4 @@
+[System.Serializable]
+public class CharacterPositionImageDictionary : SerializableDictionary<CharacterPosition, UnityEngine.UI.Image>
+{
+}
