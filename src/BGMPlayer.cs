@@ -26,7 +26,7 @@ public class BGMPlayer : GenericSingleton<BGMPlayer>{
         audioSource.Stop();
     }
 
-    public void Play(AudioClip clip, bool isLoop){
+    public void Play(AudioClip clip, bool isLoop = true){
         if(IsPlaying){
             Stop();
         }

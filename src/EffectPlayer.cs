@@ -25,7 +25,7 @@ public class EffectPlayer : GenericSingleton<EffectPlayer>{
         audioSource.Stop();
     }
 
-    public void Play(AudioClip clip, bool isLoop){
+    public void Play(AudioClip clip, bool isLoop = false){
         if(IsPlaying){
             Stop();
         }

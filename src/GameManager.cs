@@ -292,7 +292,7 @@ public class GameManager : GenericSingleton<GameManager>
         }
     }
 
-    public void ShowCommonPopup(string title, string message, Sprite image, bool effectDrop, bool effectShiny, CommonPopupManager.OnOkClickCallback okCallback = null, CommonPopupManager.OnCancelClickCallback cancelCallback = null)
+    public void ShowCommonPopup(string title, string message, Sprite image, bool effectDrop, bool effectShiny, CommonPopupManager.OnOkClickCallback okCallback, CommonPopupManager.OnCancelClickCallback cancelCallback = null)
     {
         commonPopupQueue.Enqueue(new CommonPopupData() {
             title = title,
@@ -307,7 +307,7 @@ public class GameManager : GenericSingleton<GameManager>
         });
     }
 
-    public void ShowCommonPopup(string title, string message, Sprite image, bool effectDrop, bool effectShiny, CommonPopupManager.OnCheckClickCallback checkCallback = null)
+    public void ShowCommonPopup(string title, string message, Sprite image, bool effectDrop = false, bool effectShiny = false, CommonPopupManager.OnCheckClickCallback checkCallback = null)
     {
         commonPopupQueue.Enqueue(new CommonPopupData() {
             title = title,
@@ -368,7 +368,7 @@ public class GameManager : GenericSingleton<GameManager>
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick, false);
     }
 
-    public void ShowPartTimerSetting(GameObject turnbackObj, RoomData currentRoomData)
+    public void ShowPartTimerSetting(GameObject turnbackObj, RoomData currentRoomData = null)
     {
         if (!partTimerPanel.activeSelf)
         {

@@ -64,7 +64,7 @@ public class PlayGameServicesHelper : GenericSingleton<PlayGameServicesHelper>
         Social.ShowAchievementsUI();
     }
 
-    public void unlockAchievement(int category, int step, Action<bool> resultCallback)
+    public void unlockAchievement(int category, int step, Action<bool> resultCallback = null)
     {
         string stepString = string.Format("achievement___{0}", step);
         if (category > 1)
@@ -83,7 +83,7 @@ public class PlayGameServicesHelper : GenericSingleton<PlayGameServicesHelper>
         Social.ShowLeaderboardUI();
     }
 
-    public void postScoreToLeaderboard(int category, long value, Action<bool> resultCallback)
+    public void postScoreToLeaderboard(int category, long value, Action<bool> resultCallback = null)
     {
         // int category, int score
         //		* 1: Daily

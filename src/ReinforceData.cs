@@ -45,8 +45,8 @@ public class ReinforceData
                 units[type].Add(item_.category_, new Dictionary<int, ReinforceConceptData>());
 
                 int currentLevel = 0;
-                if (CloudPlayerPrefs.HasKey(CloudPlayerPrefs.PlayDataTopic.Play, currentLevelPrefix + $"{type}" + item_.category_))
-                    currentLevel = int.Parse(CloudPlayerPrefs.GetString(CloudPlayerPrefs.PlayDataTopic.Play, currentLevelPrefix + $"{type}" + item_.category_, "0"));
+                if (CloudPlayerPrefs.HasKey("play", currentLevelPrefix + $"{type}" + item_.category_))
+                    currentLevel = int.Parse(CloudPlayerPrefs.GetString("play", currentLevelPrefix + $"{type}" + item_.category_, "0"));
                 currentLevels[type].Add(item_.category_, currentLevel);
             }
             units[type][item_.category_].Add(item_.step_, item_);
@@ -67,6 +67,6 @@ public class ReinforceData
             return;
 
         currentLevels[type][category] = level;
-        CloudPlayerPrefs.SetString(CloudPlayerPrefs.PlayDataTopic.Play, currentLevelPrefix + $"{type}" + category, level.ToString());
+        CloudPlayerPrefs.SetString("play", currentLevelPrefix + $"{type}" + category, level.ToString());
     }
 }

@@ -208,12 +208,12 @@ public class ReinforceItem : MonoBehaviour
                         GameManager.instance.userData.SetReinforceAdvanceBreakIncomeRateIncreaseBonusRate(targetValue_);
                         break;
                 }
-                CloudPlayerPrefs.instance.Save(CloudPlayerPrefs.PlayDataTopic.Play, CloudPlayerPrefs.PlayDataTopic.GoldUse, null,
+                CloudPlayerPrefs.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.GoldUse, null,
                     (saveSuccess) =>
                     {
                         if (saveSuccess)
                         {
-                            CloudPlayerPrefs.instance.Save(CloudPlayerPrefs.PlayDataTopic.Play, CloudPlayerPrefs.PlayDataTopic.AutoSave);
+                            CloudPlayerPrefs.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.AutoSave);
                         }
                     });
                 break;

@@ -19,7 +19,7 @@ public class RoomData
         int floor,
         RoomConceptData roomConceptData, 
         Dictionary<int, GradeConceptData> gradeConceptDatas,
-        Dictionary<int, PartTimerData> partTimerDatas)
+        Dictionary<int, PartTimerData> partTimerDatas = null)
     {
         this.floor = floor;
         this.grade = 0;

@@ -1,0 +1,171 @@
+// Stand-in for Unity's UnityEngine.Component, Behaviour, MonoBehaviour (coroutines) and ScriptableObject.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject go;
+        internal bool awoken, enableCalled, started;
+
+        public GameObject gameObject
+        {
+            get { return go; }
+        }
+
+        public Transform transform
+        {
+            get { return go?.transformValue; }
+        }
+
+        public override string name
+        {
+            get { return go != null ? go.name : base.name; }
+            set
+            {
+                if (go != null)
+                {
+                    go.name = value;
+                }
+            }
+        }
+
+        public string tag
+        {
+            get { return go.tag; }
+            set { go.tag = value; }
+        }
+
+        public bool CompareTag(string tag)
+        {
+            return go.tag == tag;
+        }
+
+        // Engine stand-ins (Animator...) hook their enable/disable here; scripts get OnEnable/OnDisable messages
+        internal virtual void EngineEnable()
+        {
+        }
+
+        internal virtual void EngineDisable()
+        {
+        }
+
+        public T GetComponent<T>() { return go.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return go.GetComponent(type); }
+        public Component GetComponent(string type) { return go.GetComponent(type); }
+        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
+        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
+        public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
+        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
+        public T GetComponentInParent<T>(bool includeInactive) { return go.GetComponentInParent<T>(includeInactive); }
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool enabledValue = true;
+
+        public bool enabled
+        {
+            get { return enabledValue; }
+            set
+            {
+                if (enabledValue == value)
+                {
+                    return;
+                }
+                enabledValue = value;
+                if (!Engine.loading && awoken && !destroyed && go.activeInHierarchy)
+                {
+                    if (value)
+                    {
+                        Engine.DoEnable(this);
+                    }
+                    else
+                    {
+                        Engine.DoDisable(this);
+                    }
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled
+        {
+            get { return enabledValue && !destroyed && go != null && go.activeInHierarchy; }
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            if (routine == null)
+            {
+                throw new NullReferenceException("routine is null");
+            }
+            return Coroutines.Start(this, routine, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName)
+        {
+            return StartCoroutine(methodName, null);
+        }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = Engine.FindMethod(GetType(), methodName, value == null ? -1 : 1);
+            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+                return null;
+            }
+            IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            return Coroutines.Start(this, routine, methodName);
+        }
+
+        public void StopCoroutine(IEnumerator routine)
+        {
+            Coroutines.Stop(this, c => c.root == routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Coroutines.Stop(this, c => c == routine);
+        }
+
+        public void StopCoroutine(string methodName)
+        {
+            Coroutines.Stop(this, c => c.methodName == methodName);
+        }
+
+        public void StopAllCoroutines()
+        {
+            Coroutines.Stop(this, c => true);
+        }
+
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject
+        {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = string.Empty;
+            Engine.Send(so, "Awake");
+            Engine.Send(so, "OnEnable");
+            return so;
+        }
+    }
+}

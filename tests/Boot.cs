@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in is one process-wide world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the README's start command does, on a device folder of its own, and drives it with the host's commands.
+/// </summary>
+public static class Boot
+{
+    public static string NewDevice()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// Builds the game scene and runs frames until the main screen shows (or the time is up).
+    public static void Start(string device = null, string platform = "Android", float seconds = 30f)
+    {
+        Environment.SetEnvironmentVariable("UNITY_DATA_DIR", device ?? NewDevice());
+        Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
+        UnityHost.Load(GameScene.Build);
+        for (float t = 0; t < seconds && !UnityHost.QuitRequested && !GenericSingleton<GameManager>.instance.gameMainFlag; t += 0.5f)
+        {
+            UnityHost.Advance(0.5f);
+        }
+        UnityHost.Advance(0.5f);
+    }
+
+    public static string Do(string command)
+    {
+        return UnityHost.Execute(command);
+    }
+
+    public static UserData User
+    {
+        get { return GenericSingleton<GameManager>.instance.userData; }
+    }
+}
