@@ -19,11 +19,13 @@ public static class Boot
     }
 
     /// Builds the game scene and runs frames until the main screen shows (or the time is up).
-    public static void Start(string device = null, string platform = "Android", float seconds = 30f)
+    /// Without tutorial the scene's GameManager "turnOffTutorial" setting is on, as a designer sets it in the inspector.
+    public static void Start(string device = null, string platform = "Android", bool tutorial = false, float seconds = 30f)
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_DIR", device ?? NewDevice());
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
         UnityHost.Load(GameScene.Build);
+        GenericSingleton<GameManager>.instance.turnOffTutorial = !tutorial;
         for (float t = 0; t < seconds && !UnityHost.QuitRequested && !GenericSingleton<GameManager>.instance.gameMainFlag; t += 0.5f)
         {
             UnityHost.Advance(0.5f);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -21,10 +22,9 @@ public static class FloorScene
     public const int PlantsPerPanel = 3;
 
     /// <summary>
-    /// 매장 슬롯 표시 수, 합성 목록 줄 수 (직원 최대 슬롯 이상)
+    /// 매장 슬롯 표시 수
     /// </summary>
     public const int RoomSlots = 3;
-    public const int MaxPartTimers = 20;
 
     private const int OrderImages = 10;
     private const int Stars = 5;
@@ -401,7 +401,7 @@ public static class FloorScene
         Img("Image", SceneKit.Obj<PTCostumListItem>("PTCostumListItem", costum).transform);
         Transform reinforce = TabContent("ScrollView_Reinforce", p, true);
         Txt("Text", reinforce.parent.parent);
-        for (int i = 0; i < MaxPartTimers; i++)
+        for (int i = 0; i < MaxPartTimers(); i++)
         {
             PartTimerItem("PartTimerUI_ReinforceListSlot (" + i + ")", reinforce, true).AddComponent<PTReinForceListItem>();
         }
@@ -476,6 +476,22 @@ public static class FloorScene
 
     #region Helpers
 
+    /// <summary>
+    /// 합성 목록 줄 수 = 상수 데이터의 "직원 최대 슬롯" (PartTimerDetail 이 그만큼의 줄을 이름으로 찾음)
+    /// </summary>
+    private static int MaxPartTimers()
+    {
+        int count = 0;
+        fgCSVReader.LoadFromResourceFile("Data/ConstantValueConcept", Encoding.GetEncoding(949), line =>
+        {
+            if (line["종류"] == "직원 최대 슬롯")
+            {
+                count = int.Parse(line["초기값"]);
+            }
+        });
+        return count;
+    }
+
     private static GameObject Obj(string name, Transform parent, bool active = true)
     {
         // UI 오브젝트는 모두 RectTransform 을 가짐
@@ -502,13 +518,12 @@ public static class FloorScene
     }
 
     /// <summary>
-    /// 슬라이더 : 채움 이미지(Fill)가 GetComponentInChildren&lt;Image&gt; 로 찾히는 첫 이미지
+    /// 슬라이더 : 게이지 이미지가 슬라이더 오브젝트 자체에 있음 (GetComponentInChildren&lt;Image&gt; 가 꺼진 층에서도 찾도록)
     /// </summary>
-    private static Slider Sld(string name, Transform parent, out Image fill)
+    private static Slider Sld(string name, Transform parent, out Image gauge)
     {
-        Slider slider = Obj(name, parent).AddComponent<Slider>();
-        fill = Img("Fill", Obj("Fill Area", slider.transform).transform);
-        return slider;
+        gauge = Img(name, parent);
+        return gauge.gameObject.AddComponent<Slider>();
     }
 
     #endregion

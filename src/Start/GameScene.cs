@@ -109,7 +109,6 @@ public static class GameScene
 
         Flow(mainFlow, Label("Text", Obj("FlowPanel", top)), "Flow_Text_{0}");
         SceneKit.Set(mainFlow, "marketingText", Label("Text", Obj("MarketingRate", top), "x1"));
-        SceneKit.Set(mainFlow, "superBonusPanel", openBonus);
         SceneKit.Set(mainFlow, "superBonusText", Label("Text", openBonus.transform));
     }
 
@@ -145,7 +144,7 @@ public static class GameScene
         animator.AddState("Sexydobal", 1f, "Sexydobal");
 
         SceneKit.Set(marketing, "beltImage", Img("BeltImage", panel));
-        Marketing.RollingSet rollingAds = Rolling("Rolling_Ads", panel, marketing.onAdsClick);
+        Marketing.RollingSet rollingAds = Rolling("Rolling_Ads", panel, marketing.onAdsClick, false);
         rollingAds.button.tag = "Tutorial_MarketingAds";
         SceneKit.Set(marketing, "rollingAds", rollingAds);
         SceneKit.Set(marketing, "rollingIdea", Rolling("Rolling_Idea", panel, marketing.onIdeaClick));
@@ -159,14 +158,14 @@ public static class GameScene
         SceneKit.Set(marketing, "lockPanel", Img("LockPanel", panel).gameObject);
     }
 
-    private static Marketing.RollingSet Rolling(string name, Transform parent, UnityAction onClick)
+    private static Marketing.RollingSet Rolling(string name, Transform parent, UnityAction onClick, bool useText = true)
     {
         Transform root = Obj(name, parent);
         Marketing.RollingSet set = new Marketing.RollingSet();
         set.button = Btn("Button", root, onClick);
         set.button.gameObject.AddComponent<CanvasGroup>();
         set.text = Label("Text", set.button.transform);
-        set.useText = Label("UseText", root);
+        set.useText = useText ? Label("UseText", root) : null;
         set.slot = Obj("Slot", root).gameObject.AddComponent<MeshRenderer>();
         return set;
     }
@@ -187,12 +186,12 @@ public static class GameScene
         {
             Transform root = Obj("ReinforceItem_" + (i + 1), content);
             ReinforceItem item = root.gameObject.AddComponent<ReinforceItem>();
-            Button rewardButton = Btn("RewardButton", root);
             SceneKit.Set(item, "icon", Img("Icon", root));
             SceneKit.Set(item, "title", Label("Title", root));
             SceneKit.Set(item, "description", Label("Description", root));
             SceneKit.Set(item, "condition", Label("Condition", root));
             SceneKit.Set(item, "effect", Label("Effect", root));
+            Button rewardButton = Btn("RewardButton", root);
             SceneKit.Set(item, "rewardIcon", Img("RewardIcon", rewardButton.transform));
             SceneKit.Set(item, "rewardIconIdea", Sp("AtlasIMG/UpDownRoom_Atlas|FameCoin"));
             SceneKit.Set(item, "rewardIconGold", Sp("AtlasIMG/UpDownRoom_Atlas|GoldCoin"));
@@ -307,7 +306,6 @@ public static class GameScene
     {
         Transform root = Obj(name, parent);
         Business.PopularityItem item = new Business.PopularityItem();
-        item.order = Label("Order", root);
         item.step = Label("Step", root);
         item.expansionEnable = Img("ExpansionEnable", root).gameObject;
         item.name = Label("Name", root);
@@ -332,11 +330,11 @@ public static class GameScene
         {
             Transform itemRoot = Obj("AchievementsItem_" + (i + 1), content);
             AchievementsItem item = itemRoot.gameObject.AddComponent<AchievementsItem>();
+            SceneKit.Set(item, "title", Label("Title", itemRoot));
+            SceneKit.Set(item, "description", Label("Description", itemRoot));
             Slider gauge = Ui<Slider>("Gauge", itemRoot);
             gauge.maxValue = 100;
             Button rewardButton = Btn("RewardButton", itemRoot);
-            SceneKit.Set(item, "title", Label("Title", itemRoot));
-            SceneKit.Set(item, "description", Label("Description", itemRoot));
             SceneKit.Set(item, "gaugeSlider", gauge);
             SceneKit.Set(item, "gauge", Label("Text", gauge.transform));
             SceneKit.Set(item, "rewardButton", rewardButton);
