@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -26,6 +28,10 @@ public static class Boot
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
         UnityHost.Load(GameScene.Build);
         GenericSingleton<GameManager>.instance.turnOffTutorial = !tutorial;
+        // Firebase sets itself up on a worker thread after its dependency check; on a device that is done long before sign-in
+        UnityHost.Step(1);
+        FieldInfo bucket = typeof(FireBaseHelper).GetField("storageBucketName", BindingFlags.Instance | BindingFlags.NonPublic);
+        SpinWait.SpinUntil(() => bucket.GetValue(GenericSingleton<FireBaseHelper>.instance) != null, 5000);
         for (float t = 0; t < seconds && !UnityHost.QuitRequested && !GenericSingleton<GameManager>.instance.gameMainFlag; t += 0.5f)
         {
             UnityHost.Advance(0.5f);

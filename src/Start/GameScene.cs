@@ -354,8 +354,8 @@ public static class GameScene
         Transform root = Obj("Option", panel);
         Option option = root.gameObject.AddComponent<Option>();
 
-        Button bgm = Btn("BgmButton", root, null, "배경음");
-        Button effect = Btn("EffectButton", root, null, "효과음");
+        Button bgm = Btn("BgmButton", root, null, "@local:Option_Bgm");
+        Button effect = Btn("EffectButton", root, null, "@local:Option_Effect");
         Button quality = Btn("QualityButton", root, null, "");
         SceneKit.Set(option, "bgmEnableButton", bgm);
         SceneKit.Set(option, "bgmStateImage", Img("State", bgm.transform));
@@ -365,7 +365,7 @@ public static class GameScene
         SceneKit.Set(option, "effectStateImage", Img("State", effect.transform));
         SceneKit.Set(option, "effectOnImage", Sp("AtlasIMG/Other_Atlas|Sound_On"));
         SceneKit.Set(option, "effectOffImage", Sp("AtlasIMG/Other_Atlas|Sound_Off"));
-        SceneKit.Set(option, "reviewButton", Btn("ReviewButton", root, null, "리뷰"));
+        SceneKit.Set(option, "reviewButton", Btn("ReviewButton", root, null, "@local:Option_Review"));
         SceneKit.Set(option, "creditButton", quality);
         SceneKit.Set(option, "creditText", quality.transform.Find("Text").GetComponent<Text>());
         SceneKit.Set(option, "returnButton", Btn("ReturnButton", root, null, "@local:Common_Close"));

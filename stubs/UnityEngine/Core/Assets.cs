@@ -118,6 +118,9 @@ namespace UnityEngine
         public float GetFloat(string name) { return Get(name, 0f); }
         public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST.offset"] = value; }
         public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
+
+        // What `show` prints for the material: the properties set on it
+        internal IEnumerable<KeyValuePair<string, object>> Properties { get { return properties; } }
     }
 
     public class Font : Object

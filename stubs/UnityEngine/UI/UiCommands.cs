@@ -141,6 +141,16 @@ namespace UnityEngine.UI
                 {
                     parts.Add("value=" + slider.value.ToString("0.###", CultureInfo.InvariantCulture));
                 }
+                Renderer renderer = component as Renderer;
+                Graphic graphic = component as Graphic;
+                Material material = renderer != null ? renderer.sharedMaterial : graphic != null ? graphic.material : null;
+                if (material != null)
+                {
+                    foreach (KeyValuePair<string, object> property in material.Properties)
+                    {
+                        parts.Add(property.Key + "=" + (property.Value is float ? ((float)property.Value).ToString("0.###", CultureInfo.InvariantCulture) : property.Value));
+                    }
+                }
             }
             return string.Join(" ", parts);
         }
