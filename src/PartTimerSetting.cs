@@ -35,16 +35,12 @@ public class PartTimerSetting : MonoBehaviour
     [Header("Room Slots")]
     [SerializeField]
     private List<PartTimerSlot> slots = null;
-    [SerializeField]
-    private Text roomText = null;
 
     [Header("Inventory")]
     [SerializeField]
     private Transform listContent = null;
     [SerializeField]
     private PartTimerListItem listItemTemplate = null;
-    [SerializeField]
-    private Text countText = null;
     [SerializeField]
     private Color listItemOffColor = new Color32(156, 128, 110, 255);
 
@@ -84,14 +80,6 @@ public class PartTimerSetting : MonoBehaviour
         firedCancelButton.onClick.AddListener(CloseFiredPanel);
     }
 
-    private void OnDestroy()
-    {
-        if (GenericSingleton<GameManager>.instance.partTimerSetting == this)
-        {
-            GenericSingleton<GameManager>.instance.partTimerSetting = null;
-        }
-    }
-
     /// <summary>
     /// 화면에 보여줄 매장 설정 (선택, 상세, 해고 창 초기화)
     /// </summary>
@@ -113,11 +101,6 @@ public class PartTimerSetting : MonoBehaviour
         if (!gameObject.activeInHierarchy)
         {
             return;
-        }
-
-        if (roomText != null)
-        {
-            roomText.text = currentRoom != null ? currentRoom.floor + "F" : string.Empty;
         }
 
         UpdateSlots();
@@ -184,11 +167,6 @@ public class PartTimerSetting : MonoBehaviour
                 item.GetComponent<Image>().color = listItemOffColor;
             }
             item.UpdateData();
-        }
-
-        if (countText != null)
-        {
-            countText.text = inventory.Count + " / " + GenericSingleton<GameManager>.instance.userData.partTimerSlotCount;
         }
     }
 

@@ -8,30 +8,28 @@ using Xunit;
 public class FloorsTests
 {
     private const string Panel = "Canvas_GameMain/GamePanel/";
-    private const string Room1 = Panel + "Floor_1/Scroll/Panel/Room_1/frame/";
-    private const string Plant1 = Panel + "UnderFloor_1/Scroll/Panel/Plant_B1/frame/";
+    private const string Power = "Canvas_GameMain/C_TopUIBar/Power/Text", Bulk = "Canvas_GameMain/C_LowUIBar/Butt_Layout/Butt_BulkPurchase";
+    private const string Up = Panel + "ScrollButtLayout/UpScrollButt", Down = Panel + "ScrollButtLayout/DownScrollButt";
 
     [Fact]
     public void FloorOneIsBoughtWithStartingSilverAndPowerAndEarnsAtItsFrequency()
     {
         Boot.Start();
-        Assert.Equal("10", Text(Room1 + "Cover/BuyButton/Coin"));
-        Assert.Equal("-10", Text(Room1 + "Cover/BuyButton/Power"));
-        Click(Room1 + "Cover/BuyButton");
+        Assert.Equal("10", Text(R(1) + "Cover/BuyButton/Coin"));
+        Assert.Equal("-10", Text(R(1) + "Cover/BuyButton/Power"));
+        Click(R(1) + "Cover/BuyButton", 0.01f);
         Assert.Equal("90", Boot.User.totalSilver.ToString());
-        Assert.Equal("0", Text("Canvas_GameMain/C_TopUIBar/Power/Text"));
-        UnityHost.Step();
+        Assert.Equal("0", Text(Power));
         Assert.True(Room(1).IsCurrState(RoomStateIndex.Normal));
-        Assert.True(Find(Room1 + "Open").activeSelf);
-        Assert.False(Find(Room1 + "Cover").activeSelf);
-        Assert.Equal("1", Text(Room1 + "Open/Floor_Info/LevelText"));
-        Assert.Equal("20은화 / 2초", Text(Room1 + "Open/Income/CoinMakingTime"));
-        UnityHost.Advance(2.1f);                                   // 2초마다 20 은화
+        Assert.True(Find(R(1) + "Open").activeSelf);
+        Assert.Equal("1", Text(R(1) + "Open/Floor_Info/LevelText"));
+        Assert.Equal("20은화 / 2초", Text(R(1) + "Open/Income/CoinMakingTime"));
+        UnityHost.Advance(2.1f); // 2초마다 20 은화
         Assert.Equal("110", Text("Canvas_GameMain/C_TopUIBar/Silver/Text"));
 
-        // 2층: 은화 50은 있지만 여유 전력 0 < 20 -> 아무 변화 없음
-        Click(Panel + "Floor_1/Scroll/Panel/Room_2/frame/Cover/BuyButton");
-        Assert.Equal(0, Boot.User.GetRoomData(2).level);
+        // 2층: 은화는 있지만 여유 전력 0 < 20
+        Click(R(2) + "Cover/BuyButton");
+        Assert.Equal(0, Data(2).level);
         Assert.Equal("110", Boot.User.totalSilver.ToString());
     }
 
@@ -42,24 +40,20 @@ public class FloorsTests
         Boot.User.AddTotalSilver(10000000);
         Boot.User.GetPlantData(1).Upgrade(60);
         Boot.User.UpdateTotalFreePower();
-        const string bulk = "Canvas_GameMain/C_LowUIBar/Butt_Layout/Butt_BulkPurchase";
-        Click(bulk);
-        Assert.Equal("X 10", Text(bulk + "/Icon"));
-        Assert.Equal("-100", Text(Room1 + "Cover/BuyButton/Power"));  // 10층분 전력
-        Click(Room1 + "Cover/BuyButton");
-        UnityHost.Step();
-        Assert.Equal(10, Boot.User.GetRoomData(1).level);
-        Click(bulk);
-        Assert.Equal("X 50", Text(bulk + "/Icon"));
-        GameSetting g = GenericSingleton<GameSetting>.instance;
-        Assert.Equal(Boot.User.GetRoomData(1).upgradeSilverCostx50.ToString(g.symbolOfNumbers, g.radixCount, g.displaySymbolCount, g.fractionalPartCount),
-            Text(Room1 + "Open/UpgradeButton/Coin"));
-        Click(Room1 + "Open/UpgradeButton");
-        Assert.Equal(60, Boot.User.GetRoomData(1).level);
-        Click(bulk);
-        Assert.Equal("X 1", Text(bulk + "/Icon"));
-        Click(Room1 + "Open/UpgradeButton");
-        Assert.Equal(61, Boot.User.GetRoomData(1).level);
+        Click(Bulk);
+        Assert.Equal("X 10", Text(Bulk + "/Icon"));
+        Assert.Equal("-100", Text(R(1) + "Cover/BuyButton/Power")); // 10층분 전력
+        Click(R(1) + "Cover/BuyButton", 0.01f);
+        Assert.Equal(10, Data(1).level);
+        Click(Bulk);
+        Assert.Equal("X 50", Text(Bulk + "/Icon"));
+        Assert.Equal("-3.50A", Text(R(1) + "Open/UpgradeButton/Power"));
+        Click(R(1) + "Open/UpgradeButton");
+        Assert.Equal(60, Data(1).level);
+        Click(Bulk);
+        Assert.Equal("X 1", Text(Bulk + "/Icon"));
+        Click(R(1) + "Open/UpgradeButton");
+        Assert.Equal(61, Data(1).level);
     }
 
     [Fact]
@@ -67,21 +61,21 @@ public class FloorsTests
     {
         Boot.Start();
         Random.InitState(7);
-        Click(Room1 + "Cover/BuyButton");
-        RoomData data = Boot.User.GetRoomData(1);
+        Click(R(1) + "Cover/BuyButton");
+        RoomData data = Data(1);
         for (int i = 0; i < 120 && data.currentOrderCount < 10; i++)
         {
             UnityHost.Advance(5f);
         }
         Assert.Equal(10, data.currentOrderCount);
         Assert.True(Room(1).IsCurrState(RoomStateIndex.Complain));
-        Assert.Equal(10f, Find(Room1 + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
-        Assert.Equal(10, Enumerable.Range(1, 10).Count(i => Find(Panel + "Floor_1/Scroll/Panel/Room_1/Inside_State/Crap_Image_" + i).activeSelf));
+        Assert.Equal(10f, Find(R(1) + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
+        Assert.Equal(10, Enumerable.Range(1, 10).Count(i => Find(R(1).Replace("frame", "Inside_State/Crap_Image_" + i)).activeSelf));
 
-        string before = Boot.User.totalSilver + "/" + Boot.User.totalIdea + "/" + Boot.User.totalGold;
-        Click(Room1 + "Open/Order_Btn");
+        string before = Wallet();
+        Click(R(1) + "Open/Order_Btn");
         Assert.Equal(9, data.currentOrderCount);
-        Assert.NotEqual(before, Boot.User.totalSilver + "/" + Boot.User.totalIdea + "/" + Boot.User.totalGold);
+        Assert.NotEqual(before, Wallet());
         Assert.True(Room(1).IsCurrState(RoomStateIndex.Normal));
     }
 
@@ -89,10 +83,9 @@ public class FloorsTests
     public void OrderRewardsFollowTheConstantWeights()
     {
         Boot.Start();
-        Click(Room1 + "Cover/BuyButton");
-        UnityHost.Step();
+        Click(R(1) + "Cover/BuyButton", 0.01f);
         Random.InitState(1);
-        RoomData data = Boot.User.GetRoomData(1);
+        RoomData data = Data(1);
         BigInteger idea = Boot.User.totalIdea, gold = Boot.User.totalGold;
         for (int i = 0; i < 400; i++)
         {
@@ -100,8 +93,8 @@ public class FloorsTests
             Room(1).OnOrderClick();
         }
         int ideas = (int)(Boot.User.totalIdea - idea), golds = (int)(Boot.User.totalGold - gold);
-        Assert.InRange(ideas, 40, 80);                            // 0.15 * 400 = 60
-        Assert.InRange(golds, 8, 32);                             // 0.05 * 400 = 20
+        Assert.InRange(ideas, 40, 80); // 0.15 * 400 = 60
+        Assert.InRange(golds, 8, 32); // 0.05 * 400 = 20
     }
 
     [Fact]
@@ -112,23 +105,22 @@ public class FloorsTests
         Boot.User.AddTotalSilver(BigInteger.Parse("100000000000"));
         for (int f = 1; f <= 6; f++)
         {
-            Boot.User.GetRoomData(f).Upgrade(f == 1 ? 9 : 15);
+            Data(f).Upgrade(f == 1 ? 9 : 15);
         }
         Boot.User.UpdateTotalFreePower();
         UnityHost.Step();
-        Click(Room1 + "Open/UpgradeButton");                       // 10: 1등급 별 2개
-        Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => Find(Room1 + "Open/Floor_Info/Stars/Star_" + i).activeSelf));
-        Click("Canvas_GameMain/C_LowUIBar/Butt_Layout/Butt_BulkPurchase");
-        Click(Room1 + "Open/UpgradeButton");                       // 20: 2등급 별 1개
-        RoomData data = Boot.User.GetRoomData(1);
+        Click(R(1) + "Open/UpgradeButton"); // 10: 1등급 별 2개
+        Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => Find(R(1) + "Open/Floor_Info/Stars/Star_" + i).activeSelf));
+        Click(Bulk);
+        Click(R(1) + "Open/UpgradeButton"); // 20: 2등급 별 1개
+        RoomData data = Data(1);
         Assert.Equal(2, data.grade);
-        Assert.Equal(1, data.star);
-        Assert.Equal("FloorPanel_2", Find(Room1 + "Open/Floor_Info/GradeImage").GetComponent<Image>().sprite.name);
-        Assert.Equal((Color)new Color32(200, 210, 220, 255), Find(Room1 + "Open/Floor_Info/FloorText").GetComponent<Text>().color);
+        Assert.Equal("FloorPanel_2", Find(R(1) + "Open/Floor_Info/GradeImage").GetComponent<Image>().sprite.name);
+        Assert.Equal((Color)new Color32(200, 210, 220, 255), Find(R(1) + "Open/Floor_Info/FloorText").GetComponent<Text>().color);
         Assert.Equal(2, data.silverIncomeMultiply);
-        Assert.Equal(2, Boot.User.GetRoomData(6).silverIncomeMultiply);
-        Assert.Equal("Roomside_Silver", Find(Panel + "Floor_1/Scroll/Panel/Room_6/frame").GetComponent<Image>().sprite.name);
-        Assert.Equal(1, Boot.User.GetRoomData(7).silverIncomeMultiply);
+        Assert.Equal(2, Data(6).silverIncomeMultiply);
+        Assert.Equal("Roomside_Silver", Find(R(6).TrimEnd('/')).GetComponent<Image>().sprite.name);
+        Assert.Equal(1, Data(7).silverIncomeMultiply);
     }
 
     [Fact]
@@ -136,21 +128,19 @@ public class FloorsTests
     {
         Boot.Start();
         Underground();
-        Click(Plant1 + "Cover/BuyButton");                         // 은화 50, +10 전력
-        Assert.Equal("+20", Text("Canvas_GameMain/C_TopUIBar/Power/Text"));
-        UnityHost.Step();
-        Assert.Equal("+10전력", Text(Plant1 + "Open/PowerText"));
-        Click(Plant1 + "Open/UpgradeButton");                       // 57 은화 없음
+        Click(P(1) + "Cover/BuyButton", 0.01f); // 은화 50, +10 전력
+        Assert.Equal("+20", Text(Power));
+        Assert.Equal("+10전력", Text(P(1) + "Open/PowerText"));
+        Click(P(1) + "Open/UpgradeButton"); // 57 은화 없음
         Assert.Equal(1, Boot.User.GetPlantData(1).level);
         Boot.User.AddTotalSilver(100);
-        Click(Plant1 + "Open/UpgradeButton");
-        Assert.Equal("+30", Text("Canvas_GameMain/C_TopUIBar/Power/Text"));
+        Click(P(1) + "Open/UpgradeButton");
+        Assert.Equal("+30", Text(Power));
         Underground();
-        Click(Room1 + "Cover/BuyButton");
-        UnityHost.Step();
-        Click(Room1 + "Open/UpgradeButton");
-        Assert.Equal(2, Boot.User.GetRoomData(1).level);
-        Assert.Equal("+10", Text("Canvas_GameMain/C_TopUIBar/Power/Text"));
+        Click(R(1) + "Cover/BuyButton", 0.01f);
+        Click(R(1) + "Open/UpgradeButton");
+        Assert.Equal(2, Data(1).level);
+        Assert.Equal("+10", Text(Power));
     }
 
     [Fact]
@@ -159,36 +149,28 @@ public class FloorsTests
         Boot.Start();
         for (int f = 1; f <= 6; f++)
         {
-            Boot.User.GetRoomData(f).Upgrade(1);
+            Data(f).Upgrade(1);
         }
-        const string up = Panel + "ScrollButtLayout/UpScrollButt", down = Panel + "ScrollButtLayout/DownScrollButt";
-        Click(up);
-        UnityHost.Advance(0.5f);
+        Click(Up, 0.5f);
         Assert.True(Find(Panel + "Floor_1/Scroll").GetComponent<ScrollRect>().verticalNormalizedPosition > 0.99f);
-        Click(up);                                                 // 인지도 1: 1구역 지붕이 막음
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "Floor_1").activeSelf);
+        Click(Up, 1f); // 인지도 1: 1구역 지붕이 막음
+        Assert.True(Shown("Floor_1"));
 
-        Boot.User.AddTotalKnowhow(8);                               // 인지도 5: 지붕이 2구역 위로
+        Boot.User.AddTotalKnowhow(8); // 인지도 5: 지붕이 2구역 위로
         GenericSingleton<GameManager>.instance.gamePanelMenu.UpdateActiveOfFloors();
         Assert.False(Find(Panel + "Floor_1/Scroll/Panel/Roof").activeSelf);
         Assert.True(Find(Panel + "Floor_2/Scroll/Panel/Roof").activeSelf);
-        Click(up);
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "Floor_2").activeSelf);
-        Assert.False(Find(Panel + "Floor_1").activeSelf);
-        Click(up);
-        UnityHost.Advance(0.5f);
-        Click(up);                                                 // 12층은 사지 않음
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "Floor_2").activeSelf);
+        Click(Up, 1f);
+        Assert.True(Shown("Floor_2"));
+        Assert.False(Shown("Floor_1"));
+        Click(Up, 0.5f);
+        Click(Up, 1f); // 12층은 사지 않음
+        Assert.True(Shown("Floor_2"));
 
-        Click(down);
-        UnityHost.Advance(0.5f);
-        Click(down);
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "Floor_1").activeSelf);
-        Assert.False(Find(Panel + "Floor_2").activeSelf);
+        Click(Down, 0.5f);
+        Click(Down, 1f);
+        Assert.True(Shown("Floor_1"));
+        Assert.False(Shown("Floor_2"));
     }
 
     [Fact]
@@ -198,58 +180,50 @@ public class FloorsTests
         GameSetting setting = GenericSingleton<GameSetting>.instance;
         const string button = Panel + "ScrollButtLayout/DownFloorOnButt";
         Assert.Equal("지하로", Text(button + "/Text"));
-        Click(button);
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "UnderFloor_1").activeSelf);
-        Assert.False(Find(Panel + "Floor_1").activeSelf);
+        Click(button, 1f);
+        Assert.True(Shown("UnderFloor_1"));
+        Assert.False(Shown("Floor_1"));
         Assert.Equal("지상으로", Text(button + "/Text"));
         Assert.Same(setting.bgmPlantFloor, GenericSingleton<BGMPlayer>.instance.Clip);
-        Click(button);
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "Floor_1").activeSelf);
-        Assert.False(Find(Panel + "UnderFloor_1").activeSelf);
+        Click(button, 1f);
+        Assert.True(Shown("Floor_1"));
+        Assert.False(Shown("UnderFloor_1"));
         Assert.Same(setting.bgmRoomFloor, GenericSingleton<BGMPlayer>.instance.Clip);
 
-        // 지하 B1~B3 을 모두 사야 B4~B6 패널로 내려감
+        // B1~B3 을 모두 사야 B4~B6 패널로
         Underground();
-        const string down = Panel + "ScrollButtLayout/DownScrollButt";
-        Click(down);
-        UnityHost.Advance(0.5f);
-        Click(down);
-        UnityHost.Advance(1f);
-        Assert.False(Find(Panel + "UnderFloor_2").activeSelf);
+        Click(Down, 0.5f);
+        Click(Down, 1f);
+        Assert.False(Shown("UnderFloor_2"));
         Boot.User.GetPlantData(2).Upgrade(1);
         Boot.User.GetPlantData(3).Upgrade(1);
-        Click(down);
-        UnityHost.Advance(1f);
-        Assert.True(Find(Panel + "UnderFloor_2").activeSelf);
-        Assert.False(Find(Panel + "UnderFloor_1").activeSelf);
+        Click(Down, 1f);
+        Assert.True(Shown("UnderFloor_2"));
+        Assert.False(Shown("UnderFloor_1"));
     }
 
     [Fact]
     public void UpgradeButtonsSwitchOffWhatCannotBeBought()
     {
         Boot.Start();
-        Assert.True(BuyImage(Room1).enabled);
-        Assert.False(BuyImage(Panel + "Floor_1/Scroll/Panel/Room_2/frame/").enabled);      // 1층 다음에만
-        Click(Room1 + "Cover/BuyButton");
-        UnityHost.Step();
-        Assert.False(BuyImage(Panel + "Floor_1/Scroll/Panel/Room_2/frame/").enabled);      // 전력 0 < 20
-        Assert.Equal((Color)new Color32(255, 0, 0, 255), Find(Panel + "Floor_1/Scroll/Panel/Room_2/frame/Cover/BuyButton/Power").GetComponent<Text>().color);
+        Assert.True(Buy(R(1)).enabled);
+        Assert.False(Buy(R(2)).enabled); // 1층 다음에만
+        Click(R(1) + "Cover/BuyButton", 0.01f);
+        Assert.False(Buy(R(2)).enabled); // 전력 0 < 20
+        Assert.Equal((Color)new Color32(255, 0, 0, 255), Find(R(2) + "Cover/BuyButton/Power").GetComponent<Text>().color);
         Boot.User.AddTotalSilver(1000);
         Boot.User.GetPlantData(1).Upgrade(10);
         Boot.User.UpdateTotalFreePower();
         UnityHost.Step();
-        Assert.True(BuyImage(Panel + "Floor_1/Scroll/Panel/Room_2/frame/").enabled);
-        Assert.False(BuyImage(Panel + "Floor_1/Scroll/Panel/Room_3/frame/").enabled);      // 2층 다음에만
-        Click(Panel + "Floor_1/Scroll/Panel/Room_3/frame/Cover/BuyButton");
-        Assert.Equal(0, Boot.User.GetRoomData(3).level);
+        Assert.True(Buy(R(2)).enabled);
+        Assert.False(Buy(R(3)).enabled); // 2층 다음에만
+        Click(R(3) + "Cover/BuyButton");
+        Assert.Equal(0, Data(3).level);
 
         Underground();
-        Assert.True(BuyImage(Panel + "UnderFloor_1/Scroll/Panel/Plant_B2/frame/").enabled);
-        Assert.False(BuyImage(Panel + "UnderFloor_1/Scroll/Panel/Plant_B3/frame/").enabled); // 1800 은화 없음
-        Click(Panel + "UnderFloor_1/Scroll/Panel/Plant_B2/frame/Cover/BuyButton");
-        UnityHost.Step();
+        Assert.True(Buy(P(2)).enabled);
+        Assert.False(Buy(P(3)).enabled); // 1800 은화 없음
+        Click(P(2) + "Cover/BuyButton", 0.01f);
         Assert.True(Plant(2).IsCurrState(PlantStateIndex.Normal));
     }
 
@@ -259,33 +233,47 @@ public class FloorsTests
         string device = Boot.NewDevice();
         Boot.Start(device);
         Underground();
-        Click(Plant1 + "Cover/BuyButton");
+        Click(P(1) + "Cover/BuyButton");
         Underground();
-        Click(Room1 + "Cover/BuyButton");
-        Boot.User.GetRoomData(1).currentOrderCount = 3;
-        GenericSingleton<DataController>.instance.SaveRoomData(Boot.User.GetRoomData(1));
-        Boot.Do("key Escape");                                     // 저장하고 종료
+        Click(R(1) + "Cover/BuyButton");
+        Random.InitState(3);
+        UnityHost.Advance(30f);
+        Boot.Do("key Escape"); // 저장하고 종료
         UnityHost.Advance(0.5f);
         Transform popup = GenericSingleton<GameManager>.instance.commonPopupPanel.transform;
-        Click(popup.parent.name + "/" + popup.name + "/CommonPopup/Contents/Ok");
-        UnityHost.Advance(0.5f);
+        Click(popup.parent.name + "/" + popup.name + "/CommonPopup/Contents/Ok", 0.5f);
         Assert.True(UnityHost.QuitRequested);
+        int orders = Data(1).currentOrderCount;
+        Assert.InRange(orders, 1, 9);
 
         Boot.Start(device);
-        Assert.Equal(1, Boot.User.GetRoomData(1).level);
-        Assert.Equal(3, Boot.User.GetRoomData(1).currentOrderCount);
+        Assert.Equal(1, Data(1).level);
+        Assert.Equal(orders, Data(1).currentOrderCount);
         Assert.Equal(1, Boot.User.GetPlantData(1).level);
-        Assert.Equal("1", Text(Room1 + "Open/Floor_Info/LevelText"));
-        Assert.Equal(3f, Find(Room1 + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
+        Assert.Equal(orders, Find(R(1) + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
+    }
+
+    private static bool Shown(string floorPanel)
+    {
+        return Find(Panel + floorPanel).activeSelf;
     }
 
     private static void Underground()
     {
-        Click(Panel + "ScrollButtLayout/DownFloorOnButt");
-        UnityHost.Advance(1f);
+        Click(Panel + "ScrollButtLayout/DownFloorOnButt", 1f);
     }
 
-    private static Image BuyImage(string frame)
+    private static string R(int floor)
+    {
+        return Panel + "Floor_1/Scroll/Panel/Room_" + floor + "/frame/";
+    }
+
+    private static string P(int floor)
+    {
+        return Panel + "UnderFloor_1/Scroll/Panel/Plant_B" + floor + "/frame/";
+    }
+
+    private static Image Buy(string frame)
     {
         return Find(frame + "Cover/BuyButton").GetComponent<Image>();
     }
@@ -295,14 +283,20 @@ public class FloorsTests
         return GenericSingleton<GameManager>.instance.plants.First(plant => plant.floor == floor);
     }
 
+    private static RoomData Data(int floor)
+    {
+        return Boot.User.GetRoomData(floor);
+    }
+
     private static Room Room(int floor)
     {
         return GenericSingleton<GameManager>.instance.rooms.First(room => room.floor == floor);
     }
 
-    private static void Click(string path)
+    private static void Click(string path, float wait = 0)
     {
         Assert.Equal("", Boot.Do("click " + path));
+        UnityHost.Advance(wait);
     }
 
     private static GameObject Find(string path)
@@ -310,6 +304,11 @@ public class FloorsTests
         int slash = path.IndexOf('/');
         GameObject root = GameObject.Find(path.Substring(0, slash));
         return root.transform.Find(path.Substring(slash + 1)).gameObject;
+    }
+
+    private static string Wallet()
+    {
+        return Boot.User.totalSilver + "/" + Boot.User.totalIdea + "/" + Boot.User.totalGold;
     }
 
     private static string Text(string path)

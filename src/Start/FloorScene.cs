@@ -329,8 +329,6 @@ public static class FloorScene
         panel.AddComponent<Image>();
 
         Txt("Title", t, "알바생 관리");
-        Text roomText = Txt("RoomText", t);
-        Text countText = Txt("CountText", t);
         Btn("CloseButton", t).onClick.AddListener(() => GenericSingleton<GameManager>.instance.HidePartTimerSetting());
 
         // 매장 슬롯 (PartTimerSlot : 부모 ParttimerBox, 그 위 Deployed Pannel)
@@ -367,10 +365,8 @@ public static class FloorScene
 
         PartTimerSetting setting = panel.AddComponent<PartTimerSetting>();
         SceneKit.Set(setting, "slots", slots);
-        SceneKit.Set(setting, "roomText", roomText);
         SceneKit.Set(setting, "listContent", content.transform);
         SceneKit.Set(setting, "listItemTemplate", listItem);
-        SceneKit.Set(setting, "countText", countText);
         SceneKit.Set(setting, "detailPanel", detail);
         SceneKit.Set(setting, "firedPanel", fired);
         SceneKit.Set(setting, "firedText", firedText);

@@ -141,6 +141,10 @@ namespace UnityEngine.UI
                 {
                     parts.Add("value=" + slider.value.ToString("0.###", CultureInfo.InvariantCulture));
                 }
+                else if (component is ScrollRect)
+                {
+                    parts.Add("value=" + ((ScrollRect)component).verticalNormalizedPosition.ToString("0.###", CultureInfo.InvariantCulture));
+                }
                 Renderer renderer = component as Renderer;
                 Graphic graphic = component as Graphic;
                 Material material = renderer != null ? renderer.sharedMaterial : graphic != null ? graphic.material : null;
