@@ -26,6 +26,10 @@ public static class Boot
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_DIR", device ?? NewDevice());
         Environment.SetEnvironmentVariable("UNITY_PLATFORM", platform);
+        // every start is a new process on a device: the billing, ads and sign-in of the last start are gone
+        typeof(InAppPurchaser).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(UnityEngine.Advertisements.Advertisement).GetProperty("isInitialized").SetValue(null, false);
+        Firebase.Auth.FirebaseAuth.DefaultInstance.SignOut();
         UnityHost.Load(GameScene.Build);
         GenericSingleton<GameManager>.instance.turnOffTutorial = !tutorial;
         // Firebase sets itself up on a worker thread after its dependency check; on a device that is done long before sign-in

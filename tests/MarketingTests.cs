@@ -41,7 +41,6 @@ public class MarketingTests
     [Fact]
     public void WithoutReadyAdsTheAdsPopupShowsInstead()
     {
-        typeof(UnityEngine.Advertisements.Advertisement).GetProperty("isInitialized").SetValue(null, false); // 새 프로세스처럼
         Boot.Start(platform: "WindowsEditor");
         Open();
 

@@ -128,7 +128,6 @@ public class SessionTests
     [InlineData("WindowsEditor", "EditorPlayData", null)]          // editor: no sign-in, the editor's save folder
     public void SignInPerPlatformLoadsTheSaveOfItsUser(string platform, string folder, string provider)
     {
-        Firebase.Auth.FirebaseAuth.DefaultInstance.SignOut();
         string device = Boot.NewDevice();
         Boot.Start(device, platform);
 
@@ -161,8 +160,6 @@ public class SessionTests
         UnityHost.Advance(30f);   // AutoSave every 30 seconds
         Assert.Contains("\"lastPlayedTime\"", File.ReadAllText(SaveFile(device)));
 
-        // a new app process has no store yet (the store controller is static; an earlier test's scene may have made one)
-        typeof(InAppPurchaser).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         const string shop = "click Canvas_GameMain/PurchasePanel/ScrollRect_Layout/Shop_Layout/";
         Boot.Do("click Canvas_GameMain/C_LowUIBar/Butt_Layout/Butt_Purchase");
         UnityHost.Advance(0.5f);

@@ -175,9 +175,6 @@ public class ShopTests
     /// A new player's run of the game on a device of its own (the shop tab not yet opened).
     private static string NewRun(string platform = "Android")
     {
-        // Billing stays initialized in InAppPurchaser's statics for the whole process (the game loads its scene once per run);
-        // each test is a new run, so its new InAppPurchaser must initialize again with a store of its own.
-        typeof(InAppPurchaser).GetField("storeController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         string device = Boot.NewDevice();
         Boot.Start(device, platform);
         return device;
