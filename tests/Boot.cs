@@ -43,6 +43,23 @@ public static class Boot
         UnityHost.Advance(0.5f);
     }
 
+    /// What the game logs (its standard output) while the action runs.
+    public static string Log(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return log.ToString();
+    }
+
     public static string Do(string command)
     {
         return UnityHost.Execute(command);

@@ -54,7 +54,7 @@ public class OptionsTests
         Assert.Equal("", Label(Item + "1/Gauge/Text"));
         Assert.True(PlayGamesPlatform.Instance.ReportedProgress.ContainsKey(GooglePlayGameServicesIDs.achievement___2));
 
-        Assert.Contains("[Play Games] ShowAchievementsUI", Output(() => Boot.Do("click " + Ach + "PlayGamesButton")));
+        Assert.Contains("[Play Games] ShowAchievementsUI", Boot.Log(() => Boot.Do("click " + Ach + "PlayGamesButton")));
         Boot.Do("click " + Ach + "ReturnButton");
         Assert.False(Find("Canvas_GameMain/AchievementsPopupPanel").activeSelf);
 
@@ -87,7 +87,7 @@ public class OptionsTests
             Assert.Equal(rate, Application.targetFrameRate);
         }
 
-        Assert.Contains("OpenURL: market://details", Output(() => Boot.Do("click " + Opt + "ReviewButton")));
+        Assert.Contains("OpenURL: market://details", Boot.Log(() => Boot.Do("click " + Opt + "ReviewButton")));
         Boot.Do("click " + Opt + "ReturnButton");
         Assert.False(Find("Canvas_GameMain/OptionPopupPanel").activeSelf);
         Boot.Do("wait 31");   // 자동 저장
@@ -116,14 +116,14 @@ public class OptionsTests
         Boot.Do("click " + Opt + "LanguageKorean_Btn");
         Assert.Equal("옵션", Label(Top + "Btt_Option/Text"));
 
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details", Output(() => Boot.Do("click " + Opt + "ReviewButton")));
+        Assert.Contains("OpenURL: https://play.google.com/store/apps/details", Boot.Log(() => Boot.Do("click " + Opt + "ReviewButton")));
     }
 
     [Fact]
     public void TheRankingButtonShowsTheLeaderboardOnAndroidAndIsHiddenOnIos()
     {
         Boot.Start();
-        Assert.Contains("[Play Games] ShowLeaderboardUI", Output(() => Boot.Do("click " + Top + "Btt_Ranking")));
+        Assert.Contains("[Play Games] ShowLeaderboardUI", Boot.Log(() => Boot.Do("click " + Top + "Btt_Ranking")));
 
         Boot.Start(platform: "IPhonePlayer");
         Assert.False(Find(Top + "Btt_Ranking").activeSelf);
@@ -144,21 +144,5 @@ public class OptionsTests
     private static string Sprite(string path)
     {
         return GameObject.Find(path).GetComponent<Image>().sprite.name;
-    }
-
-    private static string Output(Action action)
-    {
-        TextWriter old = Console.Out;
-        StringWriter writer = new StringWriter();
-        Console.SetOut(writer);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(old);
-        }
-        return writer.ToString();
     }
 }

@@ -13,23 +13,7 @@ public class SamplesTests
     private static string Load()
     {
         Environment.SetEnvironmentVariable("UNITY_DATA_DIR", Boot.NewDevice());
-        return Logged(() => { UnityHost.Load(SamplesScene.Build); UnityHost.Step(); });
-    }
-
-    private static string Logged(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return log.ToString();
+        return Boot.Log(() => { UnityHost.Load(SamplesScene.Build); UnityHost.Step(); });
     }
 
     private static string TextOf(string path)
@@ -127,7 +111,7 @@ public class SamplesTests
     {
         DiceRollFormula broken = new DiceRollFormula { Expression = "Random(1, " };
         int first = 1, second = 1;
-        string log = Logged(() => { first = broken.Get(0); second = broken.Get(0); });
+        string log = Boot.Log(() => { first = broken.Get(0); second = broken.Get(0); });
         Assert.Equal(0, first);
         Assert.Equal(0, second);
         Assert.Single(log.Split('\n', StringSplitOptions.RemoveEmptyEntries));

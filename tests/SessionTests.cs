@@ -95,18 +95,7 @@ public class SessionTests
     public void ForcedUpdatePopupOpensTheStoreAndQuits()
     {
         Assert.StartsWith("업데이트 안내|", WithServer("1.0.0-release.1+31 /-/ true", 12));
-        TextWriter stdout = Console.Out;
-        var log = new StringWriter();
-        Console.SetOut(log);
-        try
-        {
-            Press("Check");
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-        }
-        Assert.Contains("OpenURL: market://details?id=", log.ToString());
+        Assert.Contains("OpenURL: market://details?id=", Boot.Log(() => Press("Check")));
         Assert.True(UnityHost.QuitRequested);
     }
 

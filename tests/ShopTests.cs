@@ -158,18 +158,7 @@ public class ShopTests
     {
         NewRun(platform);
         OpenShop();
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            Boot.Do("click " + Shop + "RestoreButton");
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Assert.Contains(log, output.ToString());
+        Assert.Contains(log, Boot.Log(() => Boot.Do("click " + Shop + "RestoreButton")));
     }
 
     /// A new player's run of the game on a device of its own (the shop tab not yet opened).
