@@ -129,12 +129,13 @@ public class ReportTests
     public void TheOpenBonusMultipliesRoomIncomeByItsRateUntilItsTimeEnds()
     {
         Boot.Start();
+        const string BonusText = "Canvas_GameMain/C_TopUIBar/OpenBonusPanel/Text"; // shown only while the panel is open
+        Assert.False(GameObject.Find(BonusText));
         BuyRoomsAndPlants();
         OpenReport();
         Reopen();
         Boot.Do("wait 3");
-        Animator bonusPanel = GameObject.Find("Canvas_GameMain/C_TopUIBar/OpenBonusPanel").GetComponent<Animator>();
-        Assert.True(bonusPanel.GetBool("isOpened"));
+        Assert.True(GameObject.Find(BonusText));
 
         Boot.Do("click " + Floor1 + "1/frame/Cover/BuyButton");
         Boot.Do("wait 1");
@@ -148,7 +149,7 @@ public class ReportTests
         Boot.Do("wait 1");
 
         Assert.Equal(1f, Boot.User.superBonusRate);
-        Assert.False(bonusPanel.GetBool("isOpened"));
+        Assert.False(GameObject.Find(BonusText));
         Assert.Equal(106.0, (float)room.silverIncomeBonusRate, 3);
         Assert.Equal("x1", GameObject.Find("Canvas_GameMain/C_TopUIBar/MarketingRate/Text").GetComponent<Text>().text);
     }

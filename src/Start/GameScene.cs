@@ -104,12 +104,12 @@ public static class GameScene
 
         // 오픈빨(재오픈 보너스) 패널: Business가 isOpened를 켜고 GameManager가 끈다
         GameObject openBonus = Obj("OpenBonusPanel", top).gameObject;
-        openBonus.AddComponent<Animator>().AddState("Opened", 1f, "isOpened");
+        openBonus.AddComponent<Animator>().AddState("Opened", float.MaxValue, "isOpened", ScriptableObject.CreateInstance<PanelOpenedState>());
         gameManager.openBonusPanel = openBonus;
 
         Flow(mainFlow, Label("Text", Obj("FlowPanel", top)), "Flow_Text_{0}");
         SceneKit.Set(mainFlow, "marketingText", Label("Text", Obj("MarketingRate", top), "x1"));
-        SceneKit.Set(mainFlow, "superBonusText", Label("Text", openBonus.transform));
+        SceneKit.Set(mainFlow, "superBonusText", Ui<Text>("Text", openBonus.transform, false));
     }
 
     /// <summary>
@@ -515,4 +515,15 @@ public static class GameScene
     }
 
     #endregion
+}
+
+/// <summary>
+/// 패널 애니메이터의 Opened 상태: isOpened가 켜져 있는 동안 패널 내용이 보이고, 꺼지면 닫힘
+/// </summary>
+public class PanelOpenedState : StateMachineBehaviour
+{
+    public override void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        animator.transform.GetChild(0).gameObject.SetActive(animator.GetBool("isOpened"));
+    }
 }
