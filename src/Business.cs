@@ -306,7 +306,6 @@ public class Business : MonoBehaviour
         transform.root.GetComponent<MainMenu>().OnBulkPurchaseClick(false);
 
         GenericSingleton<GameManager>.instance.HideCommonPopup();
-        resetTrash();
 
         reopenStamp.transform.parent.gameObject.SetActive(true);
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectExpansionClick, false);
@@ -320,6 +319,7 @@ public class Business : MonoBehaviour
 				room.UpdateButtonText();
 			}
 
+            resetTrash();
             reopenBonusPanel.GetComponent<Animator>().SetBool("isOpened", true);
         }));
     }

@@ -96,6 +96,9 @@ public class ReportTests
         string device = Boot.NewDevice();
         Boot.Start(device);
         BuyRoomsAndPlants();
+        UnityHost.Advance(30f);
+        Func<int> papers = () => Enumerable.Range(1, 10).Count(i => GameObject.Find(Floor1 + "1/Inside_State/Crap_Image_" + i));
+        Assert.NotEqual(0, papers());
         OpenReport();
         // knowhow = level / 10 * floor * grade: 5*1*4 + 5*2*4 = 60; idea = 60 / 10 = 6, + 6 * 90% (900 - 0 knowhow) / 10 = 54
         Assert.Equal("+ 60", Label("Reopen/ReopenKnowhow"));
@@ -118,6 +121,7 @@ public class ReportTests
         Assert.False(GameObject.Find("Canvas_GameMain/ReportPanel"));
         Assert.Equal(MainMenu.EMainMenu.Home, GameObject.Find("Canvas_GameMain").GetComponent<MainMenu>().mode);
         Assert.True(GameObject.Find(Floor1 + "1/frame/Cover/BuyButton"));
+        Assert.Equal(0, papers());
         string save = File.ReadAllText(Directory.GetFiles(device, "play.json", SearchOption.AllDirectories).Single());
         Assert.Contains("\"userData_totalExpansionCount\":\"1\"", save.Replace(" ", ""));
         var scores = GooglePlayGames.PlayGamesPlatform.Instance.ReportedScores;

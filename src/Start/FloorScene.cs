@@ -200,7 +200,7 @@ public static class FloorScene
         Transform inside = Obj("Inside_State", t).transform;
         for (int i = 1; i <= OrderImages; i++)
         {
-            Img("Crap_Image_" + i, inside, false);
+            Img("Crap_Image_" + i, inside, false).gameObject.tag = "trash";
         }
         Obj("PartTimer_Sit", inside);
         Img("PT_InGameSlot", Obj("PartTimer_Sit_Back", inside).transform);
