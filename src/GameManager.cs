@@ -368,7 +368,7 @@ public class GameManager : GenericSingleton<GameManager>
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick, false);
     }
 
-    public void ShowPartTimerSetting(GameObject turnbackObj, RoomData currentRoomData = null)
+    public void ShowPartTimerSetting(GameObject turnbackObj, RoomData currentRoomData)
     {
         if (!partTimerPanel.activeSelf)
         {

@@ -125,7 +125,7 @@ public class Office : MonoBehaviour
     {
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick);
 
-        GenericSingleton<GameManager>.instance.ShowPartTimerSetting(gameObject);
+        GenericSingleton<GameManager>.instance.ShowPartTimerSetting(gameObject, GenericSingleton<GameManager>.instance.userData.GetRoomData(GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought()));
     }
 
     private void OnGetPartTimerByGoldClick()

@@ -86,10 +86,14 @@ public class PartTimerTests
     {
         OpenOffice();
         Hire(1);
+        Boot.User.GetRoomData(2).Upgrade(1);
         Click(Office + "PartTimerListButton");
         Assert.False(Find(Office).activeSelf);
         Assert.Equal("민수", Text(List + "(0)/PTName_Text"));
         Assert.Same(Find(Panel).GetComponent<PartTimerSetting>(), GenericSingleton<GameManager>.instance.partTimerSetting);
+        // from the office the screen shows the highest floor bought: a drop on its slot places there
+        Assert.Equal("", Boot.Log(() => Boot.Do("drag " + List + "(0)/EmptySlot 300 1400")));
+        Assert.Equal(2, Boot.User.GetAllPartTimerDatas().Values.Single().floor);
         Click(Panel + "CloseButton");
         Assert.True(Find(Office).activeSelf);
 
@@ -97,6 +101,8 @@ public class PartTimerTests
         Click(Room + "1/frame/Open/Floor_Info/PTList_Btn");
         Assert.False(Find("Canvas_GameMain/GamePanel").activeSelf);
         Assert.Same(Boot.User.GetRoomData(1), GenericSingleton<GameManager>.instance.partTimerSetting.currentRoom);
+        // a slot without a part-timer dragged out only springs back
+        Assert.Equal("", Boot.Log(() => Boot.Do("drag " + Panel + "Deployed Pannel/ParttimerBox/PTSlot_2 0 -400")));
         Click(Panel + "CloseButton");
         Assert.True(Find("Canvas_GameMain/GamePanel").activeSelf);
     }
