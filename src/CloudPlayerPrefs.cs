@@ -111,7 +111,7 @@ public class CloudPlayerPrefs : GenericSingleton<CloudPlayerPrefs>
         {
             if(!GenericSingleton<GameManager>.instance.gameMainFlag)
             {
-                GenericSingleton<FireBaseHelper>.instance.SignOut();
+                StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
                 Application.Quit();
             }
             return;
@@ -141,7 +141,7 @@ public class CloudPlayerPrefs : GenericSingleton<CloudPlayerPrefs>
 
                 if (!GenericSingleton<GameManager>.instance.gameMainFlag)
                 {
-                    GenericSingleton<FireBaseHelper>.instance.SignOut();
+                    StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
                     Application.Quit();
                 }
                 yield break;

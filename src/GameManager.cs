@@ -636,9 +636,7 @@ public class GameManager : GenericSingleton<GameManager>
 
             float breakingSilverIncomeRate = 10.0f;
             breakingSilverIncomeRate += GenericSingleton<GameManager>.instance.userData.reinforceAdvanceBreakIncomeRateIncreaseBonusRate;
-            MassiveNumber.BigInteger breakingSilverIncome = (MassiveNumber.BigInteger)((MassiveNumber.BigDecimal)GenericSingleton<GameManager>.instance.userData.GetTotalSilverIncomePerSeconds() * (MassiveNumber.BigDecimal)(breakingSilverIncomeRate * 0.01f));
-
-            breakingSilverIncome *= (int)adjustTimeSpan.TotalSeconds;
+            MassiveNumber.BigInteger breakingSilverIncome = (MassiveNumber.BigInteger)((MassiveNumber.BigDecimal)GenericSingleton<GameManager>.instance.userData.GetTotalSilverIncomePerSeconds() * (MassiveNumber.BigDecimal)(breakingSilverIncomeRate * 0.01f) * (int)adjustTimeSpan.TotalSeconds);
 
             string message_Closed_Income = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Popup_Closed_Income");
             message_Closed_Income = string.Format(message_Closed_Income, breakingSilverIncome.ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount), breakingSilverIncomeRate);
@@ -669,7 +667,7 @@ public class GameManager : GenericSingleton<GameManager>
                     () =>
                     {
                         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick, false);
-                        GenericSingleton<FireBaseHelper>.instance.SignOut();
+                        StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
                         Application.Quit();
                     }
                 );

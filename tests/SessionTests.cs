@@ -176,13 +176,14 @@ public class SessionTests
     [Fact]
     public void TimeAwayOnStartOrResumeShowsTheAwayPopupOkAddsSilverCancelQuits()
     {
-        string device = SavedPlayer("lastPlayedTime", KstAgo(TimeSpan.FromMinutes(90)));
+        // a beginner's income: floor 1's 10 silver/s, no research; 10% of it is under one silver a second
+        string device = SavedPlayer("lastPlayedTime", KstAgo(TimeSpan.FromMinutes(90)), "userData_reinforceAdvanceBreakIncomeRateIncreaseBonusRate", "0");
         Boot.Start(device);
-        Assert.Matches(@"^휴식 수입\|.*\|비운 시간: 1시간 30분\n\n수입: ", Popup());
+        Assert.Matches(@"^휴식 수입\|.*\|비운 시간: 1시간 30분\n\n수입: .* \(10%\)$", Popup());
         var silver = Boot.User.totalSilver;
         Press("Ok");
         Assert.Equal("", Popup());
-        Assert.True(Boot.User.totalSilver >= silver + 2 * 90 * 60);
+        Assert.InRange((int)(Boot.User.totalSilver - silver), 90 * 60 - 1, 91 * 60);
         File.Delete(SaveFile(device));
         UnityHost.Advance(30f);   // autosave runs again
         Assert.True(File.Exists(SaveFile(device)));
@@ -194,6 +195,7 @@ public class SessionTests
         Assert.Matches(@"^휴식 수입\|.*\|비운 시간: 5분\n\n", Popup());
         Press("No");
         Assert.True(UnityHost.QuitRequested);
+        Assert.Null(Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser);
     }
 
     [Fact]
@@ -201,8 +203,8 @@ public class SessionTests
     {
         Boot.Start(SavedPlayer("lastPlayedTime", KstAgo(TimeSpan.FromDays(2))));
 
-        // floor 1 earns 10 silver/s; (10% + 15%) of it in whole silver is 2 a second, for one day at most
-        Assert.EndsWith("비운 시간: 48시간 0분\n\n수입: 172.80A 은화 (25%)", Popup());
+        // floor 1 earns 10 silver/s; (10% + 15%) of it is 2.5 a second, for one day at most
+        Assert.EndsWith("비운 시간: 48시간 0분\n\n수입: 216.00A 은화 (25%)", Popup());
     }
 
     [Fact]
@@ -239,6 +241,7 @@ public class SessionTests
         UnityHost.Advance(0.5f);
         Press("Ok");
         Assert.True(UnityHost.QuitRequested);
+        Assert.Null(Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser);
         Assert.Contains("\"lastPlayedTime\"", File.ReadAllText(SaveFile(device)));
     }
 
