@@ -33,7 +33,7 @@ public class TutorialTests
         Assert.NotEqual("", Boot.Do("click Canvas_GameMain/OfficePanel/GoldHireButton"));
         Click("OfficePanel/AdHireButton");
         UnityHost.Advance(0.5f);
-        Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_Home").GetComponent<Button>().interactable);
+        Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_Home").GetComponent<Button>().IsInteractable());
         Assert.Equal("안녕하세요!", Text(Dialog + "SpeechPanel/Speech"));
         Click(Dialog + "NextButton");
         Click(Dialog + "CompleteButton");
@@ -48,8 +48,8 @@ public class TutorialTests
         Assert.False(Find("DialogManager/IntroImage").activeSelf);
         Assert.False(GenericSingleton<GameManager>.instance.turnOffTutorial);
         Assert.Equal(new[] { "BuyRoom" }, GenericSingleton<DialogManager>.instance.playingDialogs.Keys.ToArray());
-        Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_Office").GetComponent<Button>().interactable);
-        Assert.False(Find("C_LowUIBar/Butt_Layout/Butt_Marketing").GetComponent<Button>().interactable);
+        Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_Office").GetComponent<Button>().IsInteractable());
+        Assert.False(Find("C_LowUIBar/Butt_Layout/Butt_Marketing").GetComponent<Button>().IsInteractable());
     }
 
     [Fact]
@@ -57,7 +57,7 @@ public class TutorialTests
     {
         string device = Boot.NewDevice();
         Boot.Start(device);
-        PlayOnly("Research", "Marketing");
+        PlayOnly("Research", "Marketing", "Upgrade");
         Click("C_LowUIBar/Butt_Layout/Butt_Research");
         UnityHost.Advance(0.5f);
         Click(Dialog + "NextButton");
@@ -67,9 +67,20 @@ public class TutorialTests
         Boot.Start(device, tutorial: true);
         Assert.Empty(GenericSingleton<DialogManager>.instance.playingDialogs);
         Assert.False(Find(Dialog).activeSelf);
-        Assert.All(new[] { "Home", "Office", "Marketing", "Research" },
-            menu => Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_" + menu).GetComponent<Button>().interactable));
-        Assert.False(Find("C_LowUIBar/Butt_Layout/Butt_Purchase").GetComponent<Button>().interactable); // Marketing's tag
+        Assert.All(new[] { "Home", "Office", "Marketing" },
+            menu => Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_" + menu).GetComponent<Button>().IsInteractable()));
+        Assert.False(Find("C_LowUIBar/Butt_Layout/Butt_Purchase").GetComponent<Button>().IsInteractable()); // Marketing's tag
+
+        // Marketing's chapter opens its tag; its ad roll turns the bar's buttons off and on again, Upgrade's tag stays locked
+        Click("C_LowUIBar/Butt_Layout/Butt_Marketing");
+        UnityHost.Advance(0.5f);
+        Click(Dialog + "CompleteButton");
+        UnityHost.Advance(0.5f);
+        Click("MarketingPanel/Rolling_Ads/Button");
+        UnityHost.Advance(7f);
+        Click(Dialog + "CompleteButton");
+        Assert.True(Find("C_LowUIBar/Butt_Layout/Butt_Purchase").GetComponent<Button>().IsInteractable());
+        Assert.Equal("Butt_Research is not interactable", Boot.Do("click Canvas_GameMain/C_LowUIBar/Butt_Layout/Butt_Research"));
     }
 
     [Fact]

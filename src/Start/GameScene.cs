@@ -113,7 +113,7 @@ public static class GameScene
     }
 
     /// <summary>
-    /// 하단 메뉴: 탭 버튼은 튜토리얼 대화가 열어줄 때까지 잠김 (DialogManager.openTags)
+    /// 하단 메뉴: 탭 버튼은 튜토리얼 대화가 열어줄 때까지 CanvasGroup으로 잠김 (DialogManager.openTags; MainMenu.AllButtonEnabled는 풀지 않음)
     /// </summary>
     private static List<GameObject> BuildLowBar(Transform main)
     {
@@ -122,7 +122,7 @@ public static class GameScene
         foreach (string menu in new[] { "Marketing", "Research", "Home", "Purchase", "Office" })
         {
             Button button = Btn("Butt_" + menu, layout, null, "@local:Menu_" + menu);
-            button.interactable = false;
+            button.gameObject.AddComponent<CanvasGroup>().interactable = false;
             button.tag = "Menu_" + menu;
             Img("Push", button.transform).gameObject.SetActive(menu == "Home");
             openTags.Add(button.gameObject);
