@@ -58,6 +58,7 @@ namespace Firebase.Auth
 
         public void SignOut()
         {
+            UnityEngine.Debug.Log("[Firebase Auth] signed out " + CurrentUser?.DisplayName);
             CurrentUser = null;
         }
     }
