@@ -7,8 +7,6 @@ public static class Program
 {
     public static int Main(string[] args)
     {
-        UnityHost.RegisterScene("Game", GameScene.Build);
-        UnityHost.RegisterScene("Samples", SamplesScene.Build);
         return UnityHost.Run(args.Length > 0 && args[0] == "samples" ? SamplesScene.Build : GameScene.Build);
     }
 }

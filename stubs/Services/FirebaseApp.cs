@@ -9,7 +9,7 @@ namespace Firebase
 {
     public enum DependencyStatus { Available, UnavailableOther }
 
-    public enum LogLevel { Verbose, Debug, Info, Warning, Error, Assert }
+    public enum LogLevel { Info }
 
     public sealed class AppOptions
     {

@@ -59,7 +59,6 @@ namespace GooglePlayGames
         }
 
         public ILocalUser localUser { get { return this; } }
-        public bool authenticated { get { return signedIn; } }
         public string id { get { return signedIn ? "g10000000000000000001" : "0"; } }
         public string userName { get { return signedIn ? "Stand-in Player" : ""; } }
 

@@ -8,9 +8,9 @@ using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable }
-    public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { ProductUnavailable, UserCancelled, PaymentDeclined }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete }
+    public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
     public enum InitializationFailureReason { NoProductsAvailable }
 
     public static class GooglePlay { public const string Name = "GooglePlay"; }
@@ -71,7 +71,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; } = true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
     }
 
     public class ProductCollection

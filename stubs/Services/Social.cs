@@ -8,9 +8,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         void Authenticate(Action<bool> callback);
-        bool authenticated { get; }
-        string id { get; }
-        string userName { get; }
     }
 
     public interface ISocialPlatform
@@ -45,9 +42,6 @@ namespace UnityEngine
         class NoPlatform : ISocialPlatform, ILocalUser
         {
             public ILocalUser localUser { get { return this; } }
-            public bool authenticated { get { return false; } }
-            public string id { get { return "0"; } }
-            public string userName { get { return ""; } }
             public void Authenticate(Action<bool> callback) { Fail("Authenticate", callback); }
             public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Fail("ReportProgress", callback); }
             public void ReportScore(long score, string board, Action<bool> callback) { Fail("ReportScore", callback); }

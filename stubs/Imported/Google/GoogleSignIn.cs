@@ -13,9 +13,7 @@ namespace Google
     {
         SuccessCache = -1,
         Success = 0,
-        NetworkError = 7,
-        Error = 13,
-        Canceled = 16
+        Error = 13
     }
 
     public class GoogleSignInConfiguration

@@ -15,7 +15,6 @@ namespace MassiveNumber
 
         public static readonly BigDecimal Zero = new BigDecimal(XD.Zero);
 
-        public BigDecimal() { value = XD.Zero; }
         public BigDecimal(XD value) { this.value = value; }
 
         /// <summary>Plain or exponent form ("-12.5", "1.5e3"), invariant culture.</summary>
@@ -28,7 +27,6 @@ namespace MassiveNumber
         }
 
         public static BigDecimal Max(BigDecimal a, BigDecimal b) { return ReferenceEquals(b, null) || a >= b ? a : b; }
-        public static BigDecimal Min(BigDecimal a, BigDecimal b) { return ReferenceEquals(b, null) || a <= b ? a : b; }
 
         /// <summary>The whole part, truncated toward zero.</summary>
         public BigInteger ToBigInteger()
@@ -38,16 +36,13 @@ namespace MassiveNumber
         }
 
         public static implicit operator BigDecimal(int v) { return new BigDecimal(new XD(v)); }
-        public static implicit operator BigDecimal(long v) { return new BigDecimal(new XD((BI)v)); }
         public static implicit operator BigDecimal(decimal v) { return new BigDecimal(new XD(v)); }
         public static implicit operator BigDecimal(float v) { return FromReal(v.ToString("R", CultureInfo.InvariantCulture), v); }
         public static implicit operator BigDecimal(double v) { return FromReal(v.ToString("R", CultureInfo.InvariantCulture), v); }
         public static implicit operator BigDecimal(BigInteger v) { return ReferenceEquals(v, null) ? null : new BigDecimal(new XD(v.value)); }
         public static explicit operator int(BigDecimal v) { return (int)v.ToBigInteger().value; }
-        public static explicit operator long(BigDecimal v) { return (long)v.ToBigInteger().value; }
         public static explicit operator float(BigDecimal v) { return (float)(double)v; }
         public static explicit operator double(BigDecimal v) { return double.Parse(v.ToString(), CultureInfo.InvariantCulture); }
-        public static explicit operator decimal(BigDecimal v) { return decimal.Parse(v.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture); }
 
         static BigDecimal FromReal(string text, double v)
         {
@@ -55,21 +50,14 @@ namespace MassiveNumber
             return Parse(text);
         }
 
-        public static BigDecimal operator -(BigDecimal a) { return new BigDecimal(-a.value); }
         public static BigDecimal operator +(BigDecimal a, BigDecimal b) { return new BigDecimal(a.value + b.value); }
-        public static BigDecimal operator -(BigDecimal a, BigDecimal b) { return new BigDecimal(a.value - b.value); }
         public static BigDecimal operator *(BigDecimal a, BigDecimal b) { return new BigDecimal(a.value * b.value); }
         public static BigDecimal operator /(BigDecimal a, BigDecimal b)
         {
             if (b.value.IsZero()) throw new DivideByZeroException();
             return new BigDecimal(a.value / b.value);
         }
-        public static BigDecimal operator %(BigDecimal a, BigDecimal b) { return new BigDecimal(XD.Mod(a.value, b.value)); }
 
-        public static bool operator ==(BigDecimal a, BigDecimal b) { return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b)); }
-        public static bool operator !=(BigDecimal a, BigDecimal b) { return !(a == b); }
-        public static bool operator <(BigDecimal a, BigDecimal b) { return a.value < b.value; }
-        public static bool operator >(BigDecimal a, BigDecimal b) { return a.value > b.value; }
         public static bool operator <=(BigDecimal a, BigDecimal b) { return a.value <= b.value; }
         public static bool operator >=(BigDecimal a, BigDecimal b) { return a.value >= b.value; }
 

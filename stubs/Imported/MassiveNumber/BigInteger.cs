@@ -20,7 +20,6 @@ namespace MassiveNumber
         public BigInteger(BI value) { this.value = value; }
         public BigInteger(int value) { this.value = value; }
         public BigInteger(long value) { this.value = value; }
-        public BigInteger(double value) { this.value = ((BigDecimal)value).ToBigInteger().value; }
         /// <summary>Reads what ToString() wrote; null or "" is zero.</summary>
         public BigInteger(string value) { this.value = string.IsNullOrEmpty(value) ? BI.Zero : Parse(value).value; }
 
@@ -35,37 +34,20 @@ namespace MassiveNumber
 
         public static int ToInt32(BigInteger v) { return (int)v.value; }
         public static long ToInt64(BigInteger v) { return (long)v.value; }
-        public static BigInteger Max(BigInteger a, BigInteger b) { return a >= b ? a : b; }
-        public static BigInteger Min(BigInteger a, BigInteger b) { return a <= b ? a : b; }
 
         public static implicit operator BigInteger(int v) { return new BigInteger(v); }
         public static implicit operator BigInteger(long v) { return new BigInteger(v); }
-        public static implicit operator BigInteger(BI v) { return new BigInteger(v); }
-        public static explicit operator BigInteger(float v) { return new BigInteger(v); }
-        public static explicit operator BigInteger(double v) { return new BigInteger(v); }
-        public static explicit operator BigInteger(decimal v) { return new BigInteger(new BI(v)); }
         public static explicit operator BigInteger(BigDecimal v) { return v.ToBigInteger(); }
         public static explicit operator int(BigInteger v) { return (int)v.value; }
-        public static explicit operator long(BigInteger v) { return (long)v.value; }
-        public static explicit operator float(BigInteger v) { return (float)v.value; }
-        public static explicit operator double(BigInteger v) { return (double)v.value; }
-        public static explicit operator decimal(BigInteger v) { return (decimal)v.value; }
 
         public static BigInteger operator -(BigInteger a) { return new BigInteger(-a.value); }
-        public static BigInteger operator ++(BigInteger a) { return new BigInteger(a.value + 1); }
-        public static BigInteger operator --(BigInteger a) { return new BigInteger(a.value - 1); }
         public static BigInteger operator +(BigInteger a, BigInteger b) { return new BigInteger(a.value + b.value); }
         public static BigInteger operator -(BigInteger a, BigInteger b) { return new BigInteger(a.value - b.value); }
         public static BigInteger operator *(BigInteger a, BigInteger b) { return new BigInteger(a.value * b.value); }
         public static BigInteger operator /(BigInteger a, BigInteger b) { return new BigInteger(a.value / b.value); }
-        public static BigInteger operator %(BigInteger a, BigInteger b) { return new BigInteger(a.value % b.value); }
-        public static BigInteger operator +(BigInteger a, BigDecimal b) { return ((BigDecimal)a + b).ToBigInteger(); }
-        public static BigInteger operator -(BigInteger a, BigDecimal b) { return ((BigDecimal)a - b).ToBigInteger(); }
         public static BigInteger operator *(BigInteger a, BigDecimal b) { return ((BigDecimal)a * b).ToBigInteger(); }
         public static BigInteger operator /(BigInteger a, BigDecimal b) { return ((BigDecimal)a / b).ToBigInteger(); }
 
-        public static bool operator ==(BigInteger a, BigInteger b) { return ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b)); }
-        public static bool operator !=(BigInteger a, BigInteger b) { return !(a == b); }
         public static bool operator <(BigInteger a, BigInteger b) { return a.value < b.value; }
         public static bool operator >(BigInteger a, BigInteger b) { return a.value > b.value; }
         public static bool operator <=(BigInteger a, BigInteger b) { return a.value <= b.value; }

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.Animator, StateMachineBehaviour and AnimatorStateInfo: parameters, and states that
-// the start gives it (AddState). A state with a parameter is entered when that bool turns true (or its trigger is set);
+// the start gives it (AddState). A state with a parameter is entered when that bool turns true;
 // one without is entered when the animator becomes enabled; each is left after its length in game time.
 using System;
 using System.Collections.Generic;
@@ -9,14 +9,6 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal string stateName;
-        internal float stateLength, elapsed;
-
-        public bool IsName(string name) { return name == stateName || name.EndsWith("." + stateName); }
-        public int shortNameHash { get { return Animator.StringToHash(stateName); } }
-        public int fullPathHash { get { return Animator.StringToHash("Base Layer." + stateName); } }
-        public float length { get { return stateLength; } }
-        public float normalizedTime { get { return stateLength > 0f ? elapsed / stateLength : 1f; } }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -34,39 +26,18 @@ namespace UnityEngine
             public float length, elapsed;
             public StateMachineBehaviour[] behaviours;
             public bool active, pending;
-
-            public AnimatorStateInfo Info
-            {
-                get { return new AnimatorStateInfo { stateName = name, stateLength = length, elapsed = elapsed }; }
-            }
         }
 
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        private readonly HashSet<string> triggers = new HashSet<string>();
         private readonly List<State> states = new List<State>();
 
         public float speed { get; set; } = 1f;
-
-        public static int StringToHash(string name)
-        {
-            int h = 17;
-            foreach (char c in name ?? string.Empty)
-            {
-                h = h * 31 + c;
-            }
-            return h;
-        }
 
         public void AddState(string name, float length, string parameter = null, params StateMachineBehaviour[] behaviours)
         {
             // a state with no parameter added to an animator that is already playing starts at once
             states.Add(new State { name = name, length = length, parameter = parameter, behaviours = behaviours ?? new StateMachineBehaviour[0],
                 pending = parameter == null && enableCalled });
-        }
-
-        public T GetBehaviour<T>() where T : StateMachineBehaviour
-        {
-            return states.SelectMany(s => s.behaviours).OfType<T>().FirstOrDefault();
         }
 
         // ---- parameters ----
@@ -85,38 +56,12 @@ namespace UnityEngine
             return parameters.TryGetValue(name, out object v) && v is bool b && b;
         }
 
-        public void SetTrigger(string name)
-        {
-            triggers.Add(name);
-            Mark(name);
-        }
-
-        public void ResetTrigger(string name)
-        {
-            triggers.Remove(name);
-        }
-
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         private void Mark(string parameter)
         {
             states.Where(s => s.parameter == parameter).ToList().ForEach(s => s.pending = true);
         }
 
         // ---- states ----
-        public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
-        {
-            states.Where(s => s.name == stateName).ToList().ForEach(s => { s.active = false; s.pending = true; });
-        }
-
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
-        {
-            State s = states.LastOrDefault(x => x.active);
-            return s != null ? s.Info : new AnimatorStateInfo { stateName = string.Empty };
-        }
-
         internal override void EngineEnable()
         {
             states.Where(s => s.parameter == null).ToList().ForEach(s => { s.active = false; s.pending = true; });
@@ -147,7 +92,7 @@ namespace UnityEngine
                 if (s.pending && !destroyed && isActiveAndEnabled)
                 {
                     s.pending = false;
-                    if (s.parameter == null || GetBool(s.parameter) || triggers.Remove(s.parameter))
+                    if (s.parameter == null || GetBool(s.parameter))
                     {
                         s.active = true;
                         s.elapsed = 0f;
@@ -167,7 +112,7 @@ namespace UnityEngine
             {
                 try
                 {
-                    call(b, s.Info);
+                    call(b, new AnimatorStateInfo());
                 }
                 catch (Exception e)
                 {

@@ -9,15 +9,13 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double timeValue, realtimeValue;
+        internal static double timeValue;
 
-        public static float time { get { return (float)timeValue; } }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)realtimeValue; } }
 
         internal static void BeginFrame(float unscaled)
         {
@@ -25,12 +23,11 @@ namespace UnityEngine
             unscaledDeltaTime = unscaled;
             deltaTime = unscaled * timeScale;
             timeValue += deltaTime;
-            realtimeValue += unscaled;
         }
 
         internal static void Reset()
         {
-            timeValue = realtimeValue = 0;
+            timeValue = 0;
             deltaTime = unscaledDeltaTime = 0f;
             frameCount = 0;
             timeScale = 1f;
@@ -41,21 +38,16 @@ namespace UnityEngine
     {
         OSXEditor = 0,
         OSXPlayer = 1,
-        WindowsPlayer = 2,
         WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
-        WebGLPlayer = 17
+        LinuxEditor = 16
     }
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown
+        English = 10, Korean = 23
     }
 
     public static class SleepTimeout
@@ -141,10 +133,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Menu = 319
+        Escape = 27
     }
 
     // Keys come from the host's `key NAME` command: GetKeyDown is true for exactly the next frame
@@ -154,11 +143,8 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
 
         public static Vector3 mousePosition { get; internal set; }
-        public static int touchCount { get { return 0; } }
 
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
-        public static bool GetKey(KeyCode key) { return down.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return false; }
 
         internal static void Press(KeyCode key)
         {
@@ -199,24 +185,7 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write("Warning: ", message); }
         public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Write("Exception: ", exception); }
-
-        public static void Assert(bool condition)
-        {
-            if (!condition)
-            {
-                Write("Error: ", "Assertion failed");
-            }
-        }
-
-        public static void Assert(bool condition, object message)
-        {
-            if (!condition)
-            {
-                Write("Error: ", "Assertion failed: " + message);
-            }
-        }
     }
 
     // Kept in <UNITY_DATA_DIR>/PlayerPrefs.json; written by Save() and when the application quits
@@ -246,25 +215,6 @@ namespace UnityEngine
             }
         }
 
-        private static void Put(string key, object value)
-        {
-            Values[key] = JsonSerializer.SerializeToElement(value);
-        }
-
-        public static void SetInt(string key, int value) { Put(key, value); }
-        public static void SetFloat(string key, float value) { Put(key, value); }
-        public static void SetString(string key, string value) { Put(key, value ?? string.Empty); }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.String ? e.GetString() : defaultValue;
@@ -272,7 +222,6 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
 
         public static void Save()
         {
@@ -296,13 +245,11 @@ namespace UnityEngine
 
     public class UnityException : Exception
     {
-        public UnityException() { }
         public UnityException(string message) : base(message) { }
     }
 
     public class MissingReferenceException : Exception
     {
-        public MissingReferenceException() { }
         public MissingReferenceException(string message) : base(message) { }
     }
 }

@@ -12,15 +12,6 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset() : this(string.Empty)
-        {
-        }
-
-        public TextAsset(string text)
-        {
-            data = Encoding.UTF8.GetBytes(text);
-        }
-
         internal TextAsset(byte[] bytes)
         {
             data = bytes;
@@ -115,7 +106,6 @@ namespace UnityEngine
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
 
         public void SetFloat(string name, float value) { properties[name] = value; }
-        public float GetFloat(string name) { return Get(name, 0f); }
         public void SetTextureOffset(string name, Vector2 value) { properties[name + "_ST.offset"] = value; }
         public Vector2 GetTextureOffset(string name) { return Get(name + "_ST.offset", Vector2.zero); }
 
@@ -125,10 +115,6 @@ namespace UnityEngine
 
     public class Font : Object
     {
-        public Font()
-        {
-        }
-
         public Font(string name)
         {
             this.name = name;
@@ -191,26 +177,12 @@ namespace UnityEngine
         {
             playing = false;
         }
-
-        public void Pause()
-        {
-            playing = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
-        }
     }
 
     public class Renderer : Component
     {
         private Material materialValue;
 
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
 
         // Like Unity, the first read makes this renderer's own copy of its shared material
@@ -247,7 +219,6 @@ namespace UnityEngine
     {
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 
@@ -270,11 +241,6 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object
         {
             return Load(path, typeof(T)) as T;
-        }
-
-        public static Object Load(string path)
-        {
-            return Load(path, typeof(Object));
         }
 
         public static Object Load(string path, Type type)
@@ -306,11 +272,6 @@ namespace UnityEngine
             return LoadAll(path, typeof(T)).Cast<T>().ToArray();
         }
 
-        public static Object[] LoadAll(string path)
-        {
-            return LoadAll(path, typeof(Object));
-        }
-
         public static Object[] LoadAll(string path, Type type)
         {
             string full = Path.Combine(Root, path.Replace('\\', '/'));
@@ -326,11 +287,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object
         {
             return Engine.FindAll(typeof(T), true).Cast<T>().ToArray();
-        }
-
-        public static Object[] FindObjectsOfTypeAll(Type type)
-        {
-            return Engine.FindAll(type, true).ToArray();
         }
 
         private static Object Asset(string file, Type type)
@@ -406,7 +362,6 @@ namespace UnityEngine
         public string url { get; private set; }
         public byte[] bytes { get; private set; }
         public string error { get; private set; }
-        public bool isDone { get { return true; } }
         public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
 
         public override bool keepWaiting

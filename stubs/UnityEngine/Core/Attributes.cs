@@ -22,7 +22,6 @@ namespace UnityEngine
     public sealed class SpaceAttribute : PropertyAttribute
     {
         public readonly float height;
-        public SpaceAttribute() { height = 8f; }
         public SpaceAttribute(float height) { this.height = height; }
     }
 
@@ -35,10 +34,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 
     public interface ISerializationCallbackReceiver

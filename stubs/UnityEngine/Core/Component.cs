@@ -39,11 +39,6 @@ namespace UnityEngine
             set { go.tag = value; }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return go.tag == tag;
-        }
-
         // Engine stand-ins (Animator...) hook their enable/disable here; scripts get OnEnable/OnDisable messages
         internal virtual void EngineEnable()
         {
@@ -54,18 +49,10 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return go.GetComponent(type); }
         public Component GetComponent(string type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-        public Component[] GetComponents(Type type) { return go.GetComponents(type); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) { return go.GetComponentInChildren(type, includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public T GetComponentInParent<T>(bool includeInactive) { return go.GetComponentInParent<T>(includeInactive); }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) { return go.GetComponentsInParent<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -110,7 +97,7 @@ namespace UnityEngine
             {
                 throw new NullReferenceException("routine is null");
             }
-            return Coroutines.Start(this, routine, null);
+            return Coroutines.Start(this, routine);
         }
 
         public Coroutine StartCoroutine(string methodName)
@@ -127,29 +114,13 @@ namespace UnityEngine
                 return null;
             }
             IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-            return Coroutines.Start(this, routine, methodName);
+            return Coroutines.Start(this, routine);
         }
 
         public void StopCoroutine(IEnumerator routine)
         {
             Coroutines.Stop(this, c => c.root == routine);
         }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Coroutines.Stop(this, c => c == routine);
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            Coroutines.Stop(this, c => c.methodName == methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Coroutines.Stop(this, c => true);
-        }
-
     }
 
     public class ScriptableObject : Object

@@ -1,5 +1,5 @@
-// Stand-in for Unity's coroutine scheduler and yield instructions: Coroutine, WaitForSeconds, WaitForSecondsRealtime,
-// WaitForEndOfFrame, WaitUntil, WaitWhile, CustomYieldInstruction. A yielded IEnumerator or Coroutine runs nested.
+// Stand-in for Unity's coroutine scheduler and yield instructions: Coroutine, WaitForSeconds, WaitForEndOfFrame,
+// WaitWhile, CustomYieldInstruction. A yielded IEnumerator or Coroutine runs nested.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string methodName;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly List<Coroutine> waiters = new List<Coroutine>();
         internal bool done;
@@ -42,10 +41,6 @@ namespace UnityEngine
     {
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
     // Unity's CustomYieldInstruction is an IEnumerator: the scheduler polls MoveNext (= keepWaiting) once per frame
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -66,21 +61,6 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
     public sealed class WaitWhile : CustomYieldInstruction
     {
         private readonly Func<bool> predicate;
@@ -96,48 +76,19 @@ namespace UnityEngine
         }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        private double until = -1;
-
-        public WaitForSecondsRealtime(float time)
-        {
-            waitTime = time;
-        }
-
-        public float waitTime { get; set; }
-
-        public override bool keepWaiting
-        {
-            get
-            {
-                if (until < 0)
-                {
-                    until = Time.realtimeValue + waitTime;
-                }
-                if (Time.realtimeValue + 1e-6 < until)
-                {
-                    return true;
-                }
-                until = -1;
-                return false;
-            }
-        }
-    }
-
     internal static class Coroutines
     {
         private const int Ready = 0, NextFrame = 1, Seconds = 2, EndOfFrame = 3, Nested = 4;
         private static readonly List<Coroutine> running = new List<Coroutine>();
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (owner.destroyed || !owner.go.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, root = routine };
             c.stack.Push(routine);
             running.Add(c);
             Resume(c);

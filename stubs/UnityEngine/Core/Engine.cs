@@ -18,7 +18,6 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<Object, double>> destroys = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static bool loading;
-        internal static string pendingScene;
 
         // Code page 949 (the CSVs) decodes as in Unity, from the moment this assembly loads
 #pragma warning disable CA2255
@@ -44,12 +43,9 @@ namespace UnityEngine
             }
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                if (rc.m_Type0 != null && !rc.m_Type0.IsAbstract && go.GetComponent(rc.m_Type0) == null)
                 {
-                    if (required != null && !required.IsAbstract && go.GetComponent(required) == null)
-                    {
-                        AddComponent(go, required);
-                    }
+                    AddComponent(go, rc.m_Type0);
                 }
             }
             Component c = CreateComponent(go, type);
@@ -362,7 +358,6 @@ namespace UnityEngine
             animators.Clear();
             destroys.Clear();
             Coroutines.Clear();
-            pendingScene = null;
         }
 
         internal static void Build(Action buildScene)
@@ -382,23 +377,6 @@ namespace UnityEngine
             }
         }
 
-        // SceneManager.LoadScene: at the end of the frame, every object not kept by DontDestroyOnLoad goes, the scene builds
-        private static void LoadPendingScene()
-        {
-            string name = pendingScene;
-            pendingScene = null;
-            foreach (GameObject root in roots.ToList())
-            {
-                if (!root.dontDestroyOnLoad)
-                {
-                    DestroyNow(root);
-                }
-            }
-            destroys.RemoveAll(d => d.Key.destroyed);
-            SceneManagement.SceneManager.activeName = name;
-            Build(UnityHost.scenes[name]);
-        }
-
         // ---- one frame ----
         internal static void Frame(float unscaledDelta)
         {
@@ -411,7 +389,7 @@ namespace UnityEngine
                     mb.started = true;
                     if (Send(mb, "Start") is System.Collections.IEnumerator routine)
                     {
-                        Coroutines.Start(mb, routine, null);
+                        Coroutines.Start(mb, routine);
                     }
                 }
             }
@@ -439,10 +417,6 @@ namespace UnityEngine
             }
             Coroutines.Tick(true);
             ProcessDestroys(true);
-            if (pendingScene != null)
-            {
-                LoadPendingScene();
-            }
             behaviours.RemoveAll(b => b.destroyed);
             animators.RemoveAll(a => a.destroyed);
         }

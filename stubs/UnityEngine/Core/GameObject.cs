@@ -9,12 +9,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
-        internal bool dontDestroyOnLoad;
         internal Transform transformValue;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -23,14 +18,6 @@ namespace UnityEngine
             transformValue.go = this;
             components.Add(transformValue);
             Engine.Register(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type type in components)
-            {
-                AddComponent(type);
-            }
         }
 
         public Transform transform
@@ -92,19 +79,9 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)Engine.AddComponent(this, typeof(T));
-        }
-
-        public Component AddComponent(Type componentType)
-        {
-            return Engine.AddComponent(this, componentType);
         }
 
         // ---- component queries ----
@@ -128,11 +105,6 @@ namespace UnityEngine
             return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
         }
 
-        public Component[] GetComponents(Type type)
-        {
-            return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -141,11 +113,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        {
-            return Searched(includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -162,11 +129,6 @@ namespace UnityEngine
         private IEnumerable<GameObject> Searched(bool includeInactive)
         {
             return includeInactive || activeInHierarchy ? Below(this, includeInactive) : new[] { this };
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return GetComponentsInParent<T>(false).FirstOrDefault();
         }
 
         public T GetComponentInParent<T>(bool includeInactive)
@@ -231,16 +193,6 @@ namespace UnityEngine
                 }
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return FindGameObjectsWithTag(tag).FirstOrDefault();
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag)

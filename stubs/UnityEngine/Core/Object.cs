@@ -22,11 +22,6 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return id;
-        }
-
         public override string ToString()
         {
             return name + " (" + GetType().FullName + ")";
@@ -86,13 +81,9 @@ namespace UnityEngine
             }
         }
 
+        // No scene is loaded after the first, so every object stays anyway
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (!IsNull(go))
-            {
-                go.transform.root.gameObject.dontDestroyOnLoad = true;
-            }
         }
 
         // ---- queries (scene objects; FindObjectOfType: active and enabled only) ----
@@ -106,38 +97,18 @@ namespace UnityEngine
             return Engine.FindAll(type, false).FirstOrDefault();
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return Engine.FindAll(typeof(T), false).Cast<T>().ToArray();
-        }
-
-        public static Object[] FindObjectsOfType(Type type)
-        {
-            return Engine.FindAll(type, false).ToArray();
-        }
-
         // ---- instantiating ----
         public static T Instantiate<T>(T original) where T : Object
         {
-            return (T)Clone(original, null, false, null);
+            return (T)Clone(original, null);
         }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            return (T)Clone(original, parent, false, null);
+            return (T)Clone(original, parent);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Clone(original, parent, worldPositionStays, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Clone(original, null, false, Tuple.Create(position, rotation));
-        }
-
-        private static Object Clone(Object original, Transform parent, bool worldStays, Tuple<Vector3, Quaternion> place)
+        private static Object Clone(Object original, Transform parent)
         {
             if (IsNull(original))
             {
@@ -172,12 +143,7 @@ namespace UnityEngine
                 clone.name = source.name + "(Clone)";
                 if (parent != null)
                 {
-                    clone.transform.SetParent(parent, worldStays);
-                }
-                if (place != null)
-                {
-                    clone.transform.position = place.Item1;
-                    clone.transform.rotation = place.Item2;
+                    clone.transform.SetParent(parent, false);
                 }
             }
             finally

@@ -133,36 +133,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentValue != null ? parentValue.children.IndexOf(this) : Engine.roots.IndexOf(go);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentValue != null)
-            {
-                List<Transform> list = parentValue.children;
-                list.Remove(this);
-                list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-            }
-            else
-            {
-                Engine.roots.Remove(go);
-                Engine.roots.Insert(Math.Max(0, Math.Min(index, Engine.roots.Count)), go);
-            }
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToList().GetEnumerator();
@@ -197,12 +167,6 @@ namespace UnityEngine
         {
             get { return parentValue != null ? parentValue.rotation * localRotationValue : localRotationValue; }
             set { localRotation = parentValue != null ? Quaternion.Inverse(parentValue.rotation) * value : value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 lossyScale
@@ -241,8 +205,7 @@ namespace UnityEngine
     {
         public enum Axis
         {
-            Horizontal = 0,
-            Vertical = 1
+            Horizontal = 0
         }
 
         public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);

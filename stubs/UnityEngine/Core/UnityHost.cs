@@ -2,29 +2,20 @@
 // Application.targetFrameRate, or simulated for tests) and takes typed commands from standard input.
 using System;
 using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 namespace UnityEngine
 {
     public static class UnityHost
     {
-        internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         private static bool paused, quitSent;
 
         public static bool QuitRequested { get; internal set; }
-
-        // Names a scene for SceneManager.LoadScene (by name, or by index in registration order)
-        public static void RegisterScene(string name, Action build)
-        {
-            scenes[name] = build;
-        }
 
         // A fresh start: every object goes (no callbacks), time and input restart, then the scene builds with
         // Awake/OnEnable deferred until buildScene returns
@@ -35,7 +26,6 @@ namespace UnityEngine
             Input.Reset();
             PlayerPrefs.Reload();
             QuitRequested = paused = quitSent = false;
-            SceneManager.activeName = scenes.FirstOrDefault(p => p.Value == buildScene).Key ?? string.Empty;
             Engine.Build(buildScene);
         }
 

@@ -11,9 +11,6 @@ namespace Google.Impl
 {
     internal interface FutureAPIImpl<T>
     {
-        bool Pending { get; }
-        GoogleSignInStatusCode Status { get; }
-        T Result { get; }
     }
 
     internal class BaseObject : IDisposable
