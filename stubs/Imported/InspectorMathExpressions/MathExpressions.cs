@@ -30,14 +30,11 @@ namespace InspectorMathExpressions
         private string expression;
         private string failed;
 
-        public string Expression { get { return expression; } set { expression = value; } }
-
-        protected virtual Consts Constants { get { return MathExpressionEngine.BaseConstants(); } }
-        protected virtual Funcs Functions { get { return MathExpressionEngine.BaseFunctions(); } }
+        public string Expression { get { return expression; } }
 
         protected BigDecimal EvaluateMathExpression(params object[] args)
         {
-            return MathExpressionEngine.Evaluate(typeof(T), expression, Constants, Functions, args, ref failed);
+            return MathExpressionEngine.Evaluate(typeof(T), expression, MathExpressionEngine.BaseConstants(), MathExpressionEngine.BaseFunctions(), args, ref failed);
         }
     }
 
