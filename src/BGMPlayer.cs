@@ -1,6 +1,6 @@
 /*
  * Plays music through one AudioSource that it adds to its own GameObject on wake-up. Play restarts
- * that source with a given clip and loop flag. PlayRandomizeSfx plays one clip from a set once, at
+ * that source with a given clip and loop flag, at normal pitch. PlayRandomizeSfx plays one clip from a set once, at
  * a random pitch. Mute, Volume and Clip read or write that source directly.
  */
 using UnityEngine;
@@ -35,6 +35,7 @@ public class BGMPlayer : GenericSingleton<BGMPlayer>{
         if(clip == null) return;
         
         audioSource.loop = isLoop;
+        audioSource.pitch = 1f;
         audioSource.clip = clip;
         audioSource.Play();
     }

@@ -280,7 +280,7 @@ public class Business : MonoBehaviour
         GetExpansionKnowhow(out expansionKnowhow, out expansionIdea);
 
         if(GenericSingleton<GameManager>.instance.userData.totalKnowhow < BigInteger.Parse("900")) {
-            BigDecimal addReopenIdeaBonusRate = (BigDecimal)((BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / (BigInteger)10);
+            BigDecimal addReopenIdeaBonusRate = (BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / (BigDecimal)10;
             BigInteger addedExpansionIdea = (BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / (BigDecimal)10);
             GenericSingleton<GameManager>.instance.userData.AddTotalIdea(expansionIdea + addedExpansionIdea);
         } else {

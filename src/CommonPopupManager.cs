@@ -198,19 +198,19 @@ public class CommonPopupManager : MonoBehaviour {
     #region callbacks
     public void OnOkClick(){
         // Callbacks run in the order they were added.
-        foreach(OnOkClickCallback item in onOkClickCallbacks){
+        foreach(OnOkClickCallback item in onOkClickCallbacks.ToArray()){
             item();
         }
     }
 
     public void OnCancelClick(){
-        foreach(OnCancelClickCallback item in onCancelClickCallbacks){
+        foreach(OnCancelClickCallback item in onCancelClickCallbacks.ToArray()){
             item();
         }
     }
 
     public void OnCheckClick(){
-        foreach(OnCheckClickCallback item in onCheckClickCallbacks){
+        foreach(OnCheckClickCallback item in onCheckClickCallbacks.ToArray()){
             item();
         }
     }

@@ -27,7 +27,8 @@ public class DataController : GenericSingleton<DataController>
             {
                 StringBuilder stringBuilder = new StringBuilder();
                 stringBuilder.Append(keysString);
-                stringBuilder.Append(",");
+                if (keysString.Length > 0)
+                    stringBuilder.Append(",");
                 stringBuilder.Append(key);
                 CloudPlayerPrefs.SetString("play", partTimerDataKeysKey, stringBuilder.ToString());
             }
@@ -80,7 +81,7 @@ public class DataController : GenericSingleton<DataController>
         string[] partTimerDataKeys = null;
         if (CloudPlayerPrefs.HasKey("play", partTimerDataKeysKey))
         {
-            partTimerDataKeys = CloudPlayerPrefs.GetString("play", partTimerDataKeysKey, string.Empty).Split(new char[] { ',' });
+            partTimerDataKeys = CloudPlayerPrefs.GetString("play", partTimerDataKeysKey, string.Empty).Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         }
         return partTimerDataKeys;
     }

@@ -1,6 +1,6 @@
 /*
  * Plays sound effects through its own added AudioSource, using the same logic as the music player.
- * Play stops the current sound and starts a clip with the given loop flag. PlayRandomizeSfx plays
+ * Play stops the current sound and starts a clip with the given loop flag, at normal pitch. PlayRandomizeSfx plays
  * one clip from a set once, at a random pitch.
  */
 using UnityEngine;
@@ -33,6 +33,7 @@ public class EffectPlayer : GenericSingleton<EffectPlayer>{
         if(clip == null) return;
         
         audioSource.loop = isLoop;
+        audioSource.pitch = 1f;
         audioSource.clip = clip;
         audioSource.Play();
     }
@@ -48,7 +49,6 @@ public class EffectPlayer : GenericSingleton<EffectPlayer>{
 
         //set clip
         audioSource.loop = false;
-        // Play never resets pitch, so the random pitch set here carries into later Play calls.
         audioSource.pitch = randomPitch;
         if(clips[randomIndex] == null) return;
         audioSource.clip = clips[randomIndex];

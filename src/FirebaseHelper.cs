@@ -44,7 +44,7 @@ class WaitForTaskCompletion<T> : CustomYieldInstruction where T : WaitForTaskCom
     }
 
     private void DisplayStorageException(Exception exception) {
-        StorageException storageException = exception as StorageException;
+        StorageException storageException = exception.GetBaseException() as StorageException;
         if (storageException != null) {
             Debug.Log(string.Format("Error Code: {0}", storageException.ErrorCode));
             Debug.Log(string.Format("HTTP Result Code: {0}", storageException.HttpResultCode));
@@ -251,6 +251,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
             yield break;
         }
 
+        accessingPlayData = true;
         bool loadSuccess = false;
         string recentFilePath = string.Empty;
         yield return StartCoroutine(getRecentlyPlayDataFilePathFromDatabase(name, (bool success, string filePath) => {
@@ -267,7 +268,6 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
             yield break;
         }
 
-        accessingPlayData = true;
         Debug.Log("Processing downloading... " + name);
 
         Task<byte[]> task = reference.GetBytesAsync(maximumAllowedSize, new StorageProgress<DownloadState>((DownloadState state) => {
@@ -314,7 +314,8 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
                         }
                         
                         string jsonEmptyString = JsonConvert.SerializeObject(new Dictionary<string, object>(), Formatting.Indented);
-                        yield return savePlayData(name, CloudPlayerPrefs.PlayDataTopic.AutoSave, jsonEmptyString, null, (bool success) => {
+                        string localPlayData = PlayerPrefs.HasKey(name) ? PlayerPrefs.GetString(name) : jsonEmptyString;
+                        yield return savePlayData(name, CloudPlayerPrefs.PlayDataTopic.AutoSave, localPlayData, null, (bool success) => {
                             saveSuccess = success;
                         });
                         if (!saveSuccess) {
@@ -326,7 +327,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
                                     
                         PlayerPrefs.DeleteKey(name);
                         if (loadData != null) {
-                            loadData.Invoke(true, PlayerPrefs.HasKey(name) ? PlayerPrefs.GetString(name) : string.Empty);
+                            loadData.Invoke(true, localPlayData);
                         }
 
                         yield break;
@@ -490,6 +491,9 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
     }
 
     StorageReference getPlayDataReference(string filePath) {
+        if (storage == null || (!Application.isEditor && authentication == null)) {
+            return null;
+        }
         StorageReference reference = storage.GetReferenceFromUrl(storageBucketName);
         if (Application.isEditor) {
             reference = reference.Child("EditorPlayData").Child(System.Environment.MachineName.Replace('/', '_'));

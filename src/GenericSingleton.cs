@@ -57,6 +57,7 @@ public class GenericSingleton<T> : GenericSingletons where T : Component
 
     public virtual void OnDestroy()
     {
-        singletonInstance = null;
+        if (singletonInstance == this as T)
+            singletonInstance = null;
     }
 }

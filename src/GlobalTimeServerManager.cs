@@ -76,7 +76,7 @@ public class GlobalTimeServerManager : GenericSingleton<GlobalTimeServerManager>
         TimeServer[8] = "time.ewha.net";
         TimeServer[9] = "ticktock.ewha.net";
 
-        ServerNr = rnd.Next(0, ServerMax -1);
+        ServerNr = rnd.Next(0, ServerMax);
 
         string TimeServerthis = TimeServer[ServerNr];
         string Nist;
@@ -89,13 +89,13 @@ public class GlobalTimeServerManager : GenericSingleton<GlobalTimeServerManager>
 	        //	   Systems not implementing the daytime protocol can usually support the
 	        //	   equivalent functionality via a Telnet connection to port 13.
 
-	        TcpClient client = new TcpClient(TimeServerthis, 123);
-        	StreamReader reader = new StreamReader(client.GetStream());
+	        using TcpClient client = new TcpClient(TimeServerthis, 13);
+        	using StreamReader reader = new StreamReader(client.GetStream());
 
             Nist = string.Empty;
     		
     	    //Reading Response from server	    
-    	    Nist += reader.ReadToEnd().Trim();
+    	    Nist += reader.ReadToEnd().TrimEnd();
 
 	        //closing stream and connection
 	        reader.Close ();

@@ -246,8 +246,6 @@ public class Office : MonoBehaviour
         PartTimerData newPt = new PartTimerData(gettingTable[UnityEngine.Random.Range(0, gettingTable.Count)]);
         newPt.SetLevelWithGoldRate();
 
-        this.OnEnable();
-
         Sprite popupIcon = TextureManager.loadAtlasOfSprite("AtlasIMG/parttimer_atlas|" + newPt.concept.icon_);
         string name = null;
         if (GenericSingleton<LocalizationManager>.instance.currentLanguage == SystemLanguage.Korean)
@@ -267,6 +265,7 @@ public class Office : MonoBehaviour
                     GenericSingleton<GameManager>.instance.AddPartTimerToInventory(cloneNewPt);
                     
                     GenericSingleton<GameManager>.instance.userData.AddTotalGold(-partTimerGoldCost);
+                    this.OnEnable();
 
                     GenericSingleton<CloudPlayerPrefs>.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.GoldUse, null, saveSuccess =>
                     {

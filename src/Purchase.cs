@@ -42,7 +42,7 @@ public class Purchase : MonoBehaviour
                 title = line["이름"],
                 description = line["내용"],
                 baseGainAmount = int.Parse(string.IsNullOrEmpty(line["획득량"]) ? "0" : line["획득량"]),
-                bonusGainAmountRate = float.Parse(string.IsNullOrEmpty(line["보너스"]) ? "0" : line["보너스"]),
+                bonusGainAmountRate = float.Parse(string.IsNullOrEmpty(line["보너스"]) ? "0" : line["보너스"], System.Globalization.CultureInfo.InvariantCulture),
                 totalGainAmount = int.Parse(string.IsNullOrEmpty(line["총합"]) ? "0" : line["총합"]),
                 cost = int.Parse(string.IsNullOrEmpty(line["비용"]) ? "0" : line["비용"]),
                 taxIncludingCost = int.Parse(string.IsNullOrEmpty(line["세금포함"]) ? "0" : line["세금포함"]),

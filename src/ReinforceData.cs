@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using MassiveNumber;
 
@@ -35,7 +36,7 @@ public class ReinforceData
                 title_ = item["제목"],
                 description_ = item["설명"],
                 effect_ = item["효과 설명"],
-                effectValue_ = string.IsNullOrEmpty(item["효과"]) ? 0 : float.Parse(item["효과"]),
+                effectValue_ = string.IsNullOrEmpty(item["효과"]) ? 0 : float.Parse(item["효과"], CultureInfo.InvariantCulture),
                 purchaseAmount_ = BigInteger.Parse(item["비용"]),
                 enableAmount_ = BigInteger.Parse(item["해금기준(노하우)"])
             };

@@ -321,7 +321,7 @@ public class Room : MonoBehaviour
 
 		textLevel.text = roomData.level.ToString ();
 
-		string textHourUnit = "시";
+		string textHourUnit = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue ("Unit_Time_Hour");
 		string textMinuteUnit = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue ("Unit_Time_Minute");
 		string textSecondUnit = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue ("Unit_Time_Second");
 		string textSilverUnit = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue ("Unit_Silver");

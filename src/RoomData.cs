@@ -285,7 +285,6 @@ public class RoomData
         //층별 시간당 획득량 설정
         this.silverIncomePerFrequency = this.roomConceptData.startSilverIncome_ * (nextLevel * this.reinforceCalibrationValue * (this.silverIncomeBonusRate / 100) * (BigDecimal)System.Math.Pow(2, this.silverIncomeFrequencyMultiplyValue ))* this.silverIncomeMultiply;
 
-        this.silverIncomePerSeconds = this.silverIncomePerFrequency / (BigDecimal)this.silverIncomeFrequency;
         //-----------------------------------
         //시간당 실버 획득 시간 보너스 계산
         this.silverIncomeFrequencyBonusRate = 100;
@@ -300,6 +299,7 @@ public class RoomData
 
         if (this.silverIncomeFrequency < 1f) this.silverIncomeFrequency = 1f;
 
+        this.silverIncomePerSeconds = this.silverIncomePerFrequency / (BigDecimal)this.silverIncomeFrequency;
         //-----------------------------------
         //강화 및 레벨을 올리기 위한 실버 비용 추출
         //이하 실버 강화 비용 보너스 계산

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Linq;
 using MassiveNumber;
@@ -161,7 +162,7 @@ public class UserData
                         return result;
                     })(), // 별 당 업무 보상.
                     knowHowRate_ = float.Parse( // 업무 보상 노하우 배율(%).
-                        string.IsNullOrEmpty(items["노하우배율"]) ? "0" : items["노하우배율"]) * 100f
+                        string.IsNullOrEmpty(items["노하우배율"]) ? "0" : items["노하우배율"], CultureInfo.InvariantCulture) * 100f
                 };
 
                 gradeConcepts.Add(gradeData.grade_, gradeData);
@@ -175,17 +176,17 @@ public class UserData
                     floor_ = int.Parse(string.IsNullOrEmpty(items["Floor"]) ? "0" : items["Floor"]),
                     startSilverIncome_ = BigInteger.Parse(items["매장수입(개)"]), // 1층 수입(개/t).
                     startSilverIncomeFrequency_ = float.Parse(
-                        string.IsNullOrEmpty(items["수입빈도(초)"]) ? "0" : items["수입빈도(초)"]), // 수입 빈도(초).
+                        string.IsNullOrEmpty(items["수입빈도(초)"]) ? "0" : items["수입빈도(초)"], CultureInfo.InvariantCulture), // 수입 빈도(초).
                     startConsumePower_ = BigInteger.Parse(items["소모전력(전력)"]), // 1층 소모 전력.
                     startUpgradeSilverCost_ = BigInteger.Parse(items["강화비용(개)"]), // 강화 비용(개).
                     maximumOrderCount_ = int.Parse(
                         string.IsNullOrEmpty(items["업무발생한계(개)"]) ? "0" : items["업무발생한계(개)"]), // 업무 발생 한계(개).
                     orderOutputFrequency_ = float.Parse( // 업무 발생 빈도(초).
-                        string.IsNullOrEmpty(items["업무발생빈도(초)"]) ? "0" : items["업무발생빈도(초)"]),
+                        string.IsNullOrEmpty(items["업무발생빈도(초)"]) ? "0" : items["업무발생빈도(초)"], CultureInfo.InvariantCulture),
                     orderOutputRate_ = float.Parse( // 업무 발생 확률(%).
-                        string.IsNullOrEmpty(items["업무발생확률"]) ? "0" : items["업무발생확률"]) * 100f,
+                        string.IsNullOrEmpty(items["업무발생확률"]) ? "0" : items["업무발생확률"], CultureInfo.InvariantCulture) * 100f,
                     silverOutputRatePerOrder_ = float.Parse( // 하루 업무 보상 금액 = 하루 수입량 * 100 / (하루 빈도 * 배율(%)).
-                        string.IsNullOrEmpty(items["업무보상배율(은화,%)"]) ? "0" : items["업무보상배율(은화,%)"]),
+                        string.IsNullOrEmpty(items["업무보상배율(은화,%)"]) ? "0" : items["업무보상배율(은화,%)"], CultureInfo.InvariantCulture),
                     goldOutputPerOrder_ = BigInteger.Parse(items["업무보상(금화)"]), // 금화 업무당 획득량.
                     ideaOutputPerOrder_ = BigInteger.Parse(items["업무보상(아이디어)"]) // 아이디어 업무당 획득량.
                 };
@@ -214,13 +215,13 @@ public class UserData
                 PartTimerLevelConceptData concept = new PartTimerLevelConceptData()
                 {
                     level_ = int.Parse(string.IsNullOrEmpty(items["Level"]) ? "0" : items["Level"]),
-                    ratio_ = float.Parse(string.IsNullOrEmpty(items["Ratio"]) ? "0" : items["Ratio"]) * 100f,
+                    ratio_ = float.Parse(string.IsNullOrEmpty(items["Ratio"]) ? "0" : items["Ratio"], CultureInfo.InvariantCulture) * 100f,
                     maximumExperience_ = long.Parse(string.IsNullOrEmpty(items["Exp_Max"]) ? "0" : items["Exp_Max"]),
                     needExperience_ = long.Parse(string.IsNullOrEmpty(items["Exp_Needs"]) ? "0" : items["Exp_Needs"]),
-                    pickUpWithAdsRate_ = float.Parse(string.IsNullOrEmpty(items["광고보고뽑기추첨확률"]) ? "0" : items["광고보고뽑기추첨확률"]) * 100f,
-                    pickUpWithGoldRate_ = float.Parse(string.IsNullOrEmpty(items["금화로뽑기추첨확률"]) ? "0" : items["금화로뽑기추첨확률"]) * 100f,
-                    speedReductionRate_ = float.Parse(string.IsNullOrEmpty(items["속도감소율"]) ? "0" : items["속도감소율"]) * 100f,
-                    gainGrowthRate_ = float.Parse(string.IsNullOrEmpty(items["비율성장률"]) ? "0" : items["비율성장률"]) * 100f
+                    pickUpWithAdsRate_ = float.Parse(string.IsNullOrEmpty(items["광고보고뽑기추첨확률"]) ? "0" : items["광고보고뽑기추첨확률"], CultureInfo.InvariantCulture) * 100f,
+                    pickUpWithGoldRate_ = float.Parse(string.IsNullOrEmpty(items["금화로뽑기추첨확률"]) ? "0" : items["금화로뽑기추첨확률"], CultureInfo.InvariantCulture) * 100f,
+                    speedReductionRate_ = float.Parse(string.IsNullOrEmpty(items["속도감소율"]) ? "0" : items["속도감소율"], CultureInfo.InvariantCulture) * 100f,
+                    gainGrowthRate_ = float.Parse(string.IsNullOrEmpty(items["비율성장률"]) ? "0" : items["비율성장률"], CultureInfo.InvariantCulture) * 100f
                 };
                 
                 partTimerLevelConcepts.Add(concept.level_, concept);
@@ -241,7 +242,7 @@ public class UserData
                     englishName_ = items["영문 이름"],
                     icon_ = items["작은 이미지명"],
                     image_ = items["큰 이미지명"],
-                    pickUpRate_ = float.Parse(string.IsNullOrEmpty(items["뽑기 확률"]) ? "0" : items["뽑기 확률"]) * 100f
+                    pickUpRate_ = float.Parse(string.IsNullOrEmpty(items["뽑기 확률"]) ? "0" : items["뽑기 확률"], CultureInfo.InvariantCulture) * 100f
                 };
                 
                 partTimerConcepts.Add(concept.number_, concept);

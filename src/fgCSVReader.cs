@@ -24,7 +24,10 @@ public class fgCSVReader {
                 }
             }
             else {
-                List<jd<string, int>> selected_list = new List<string>(line).Select((item, index) => new jd<string, int>(item, index)).ToList();
+                foreach (string item in header) {
+                    items[item] = string.Empty;
+                }
+                List<jd<string, int>> selected_list = new List<string>(line).Take(header.Count).Select((item, index) => new jd<string, int>(item, index)).ToList();
                 selected_list.ForEach(item => {
                     items[header[item.index]] = item.value;
                 });
@@ -46,7 +49,10 @@ public class fgCSVReader {
                 }
             }
             else {
-                List<jd<string, int>> selected_list = new List<string>(line).Select((item, index) => new jd<string, int>(item, index)).ToList();
+                foreach (string item in header) {
+                    items[item] = string.Empty;
+                }
+                List<jd<string, int>> selected_list = new List<string>(line).Take(header.Count).Select((item, index) => new jd<string, int>(item, index)).ToList();
                 selected_list.ForEach(item => {
                     items[header[item.index]] = item.value;
                 });
@@ -112,7 +118,7 @@ public class fgCSVReader {
             } else {
                 line_buffer.Add(column_buffer.ToString());
                 column_buffer.Length = 0;
-                if (c == '\n' || index == limit) {
+                if (c == '\n' || (index == limit && c != ',')) {
                     line_reader(line_index++, line_buffer);
                     line_buffer.Clear();
                 }

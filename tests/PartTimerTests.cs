@@ -140,7 +140,8 @@ public class PartTimerTests
     [Fact]
     public void DetailComposesASameTypePartTimerWithTheLevelUpPopupAndFiresOne()
     {
-        OpenOffice();
+        string device = Boot.NewDevice();
+        OpenOffice(device);
         Add(1, 1, "a"); Add(1, 2, "b"); Add(2, 1, "c");
         Click(Office + "PartTimerListButton");
         Click(List + "(0)/TrashButton");
@@ -165,6 +166,16 @@ public class PartTimerTests
         Assert.Equal(new[] { "c" }, Boot.User.GetAllPartTimerDatas().Keys.ToArray());
         Assert.Equal(1, Boot.User.totalFiredPartTimerCount);
         Assert.Equal("지영", Text(List + "(0)/PTName_Text"));
+
+        Click(List + "(0)/TrashButton");                            // the last one fired: the next start still loads
+        Click(Detail + "FiredButton");
+        Click(Panel + "FiredPanel/OkButton");
+        UnityHost.Advance(31f);
+        Boot.Start(device);
+        Assert.True(GenericSingleton<GameManager>.instance.gameMainFlag);
+        Assert.Null(Boot.User.GetAllPartTimerDatas());
+        Add(1, 1, "d");
+        Assert.Equal("d", CloudPlayerPrefs.GetString("play", "partTimerDataKeys"));
     }
 
     [Fact]

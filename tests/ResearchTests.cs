@@ -104,6 +104,10 @@ public class ResearchTests
         Assert.Equal(120f, Boot.User.GetPlantData(1).generationPowerBonusRate);
         Assert.Equal(orderRate * 0.9f, room.orderOutputRate, 3);         // 업무 감소 -10
         Assert.Equal(90f, room.silverIncomeFrequencyBonusRate);          // 수입 주기 -10
+        RoomData room13 = Boot.User.GetRoomData(13);
+        room13.Upgrade(1);
+        Assert.Equal(5f, room13.silverIncomeFrequency);                  // 6초 * 90%: 5초마다
+        Assert.Equal((room13.silverIncomePerFrequency / 5).ToString(), room13.silverIncomePerSeconds.ToString());
         Assert.Equal(90f, room.silverCostBonusRate);                     // 비용 절감 -10
         Assert.Equal(90f, Boot.User.GetPlantData(1).silverCostBonusRate);
         Buy(5);                                                          // 업무 증가 +10

@@ -128,6 +128,16 @@ public class SessionTests
     }
 
     [Fact]
+    public void RepeatedGoogleSignInOnIosKeepsOneHelperObject()
+    {
+        Boot.Start(platform: "IPhonePlayer");
+        GoogleSignInHelper helper = GenericSingleton<GoogleSignInHelper>.instance;
+        helper.StartCoroutine(helper.SignIn(null));
+        UnityHost.Advance(1f);
+        Assert.Single(Resources.FindObjectsOfTypeAll<Google.Impl.SignInHelperObject>());
+    }
+
+    [Fact]
     public void SignInThatKeepsFailingShowsLoginFailedAfterItsRetries()
     {
         // A desktop player build: the game signs in only on Android, iOS and in the editor, so each of its 5 tries fails.
@@ -171,6 +181,17 @@ public class SessionTests
         string[] names = Directory.GetFiles(folder).Select(Path.GetFileName).ToArray();
         foreach (string topic in new[] { "GoldUse", "InApp" })
             Assert.Single(names, n => Regex.IsMatch(n, @"^\d{4}-\d\d-\d\d \d\d:\d\d:[\d.]+ KST_" + topic + @"_play\.json$"));
+    }
+
+    [Fact]
+    public void FirstCloudLoadUploadsAndKeepsTheProgressSavedOnTheDevice()
+    {
+        string device = Boot.NewDevice();
+        JObject local = new JObject { ["saved_game_version"] = Application.version, ["userData_totalGold"] = "777" };
+        File.WriteAllText(Path.Combine(device, "PlayerPrefs.json"), new JObject { ["play.json"] = local.ToString() }.ToString());
+        Boot.Start(device);
+        Assert.Equal(777, (int)Boot.User.totalGold);
+        Assert.Equal("777", (string)JObject.Parse(File.ReadAllText(SaveFile(device)))["userData_totalGold"]);
     }
 
     [Fact]
@@ -243,6 +264,18 @@ public class SessionTests
         Assert.True(UnityHost.QuitRequested);
         Assert.Null(Firebase.Auth.FirebaseAuth.DefaultInstance.CurrentUser);
         Assert.Contains("\"lastPlayedTime\"", File.ReadAllText(SaveFile(device)));
+    }
+
+    [Fact]
+    public void APopupHandlerThatClearsTheHandlersLetsTheRestOfTheClickRun()
+    {
+        Boot.Start();
+        CommonPopupManager popup = Game.commonPopupPanel.GetComponent<CommonPopupManager>();
+        int calls = 0;
+        popup.AddOkCallback(() => { calls++; popup.RemoveAllCallback(); });
+        popup.AddOkCallback(() => calls++);
+        popup.OnOkClick();
+        Assert.Equal(2, calls);
     }
 
     [Theory]

@@ -1,3 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Text;
 using UnityEngine;
 using Xunit;
 
@@ -10,6 +15,43 @@ public class StartTests
 
         // Localization.csv: Dialog_Intro_1,"안녕하세요, 사장님! /-/ ..." read by fgCSVReader through LocalizationManager
         Assert.StartsWith("안녕하세요, 사장님!", GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Dialog_Intro_1"));
+    }
+
+    [Fact]
+    public void ARowWithFewerFieldsThanTheHeaderLeavesTheRestEmpty()
+    {
+        string resources = Boot.NewDevice();
+        Directory.CreateDirectory(Path.Combine(resources, "Data"));
+        File.WriteAllText(Path.Combine(resources, "Data", "Rows.csv"), "A,B\n1,2\n3\n");
+        string shipped = Environment.GetEnvironmentVariable("UNITY_RESOURCES");
+        List<string> rows = new List<string>();
+        Environment.SetEnvironmentVariable("UNITY_RESOURCES", resources);
+        try
+        {
+            fgCSVReader.LoadFromResourceFile("Data/Rows", Encoding.UTF8, items => rows.Add(items["A"] + "|" + items["B"]));
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("UNITY_RESOURCES", shipped);
+        }
+        Assert.Equal(new[] { "1|2", "3|" }, rows);
+    }
+
+    [Fact]
+    public void DataDecimalsReadTheSameOnADeviceWhoseLocaleWritesADecimalComma()
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Boot.Start();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+        Assert.Equal(50f, Boot.User.GetRoomData(1).roomConceptData.orderOutputRate_);     // RoomConcept 업무발생확률 0.5
+        Assert.Equal(110f, Boot.User.partTimerLevelConcepts[2].ratio_, 3);               // PartTimerLevelConcept Ratio 1.1
     }
 }
 

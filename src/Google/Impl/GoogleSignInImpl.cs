@@ -100,8 +100,12 @@ namespace Google.Impl
     {
       get
       {
-        // In play mode the helper is a component on a new GameObject that survives scene loads.
-        // Outside play mode it is constructed directly.
+        // Made once: in play mode the helper is a component on a new GameObject that survives scene
+        // loads. Outside play mode it is constructed directly.
+        if (instance != null)
+        {
+          return instance;
+        }
         if (Application.isPlaying)
         {
           var gameObject = new GameObject("GoogleSignInHelperObject");

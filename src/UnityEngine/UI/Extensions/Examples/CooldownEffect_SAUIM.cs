@@ -17,6 +17,7 @@ namespace UnityEngine.UI.Extensions.Examples
             if (cooldown == null)
             {
                 Debug.LogError("Missing Cooldown Button assignment");
+                enabled = false;
             }
 
             // Get a link to teh softmask script.
