@@ -491,7 +491,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
     }
 
     StorageReference getPlayDataReference(string filePath) {
-        if (storage == null || (!Application.isEditor && authentication == null)) {
+        if (storage == null) {
             return null;
         }
         StorageReference reference = storage.GetReferenceFromUrl(storageBucketName);
@@ -499,7 +499,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
             reference = reference.Child("EditorPlayData").Child(System.Environment.MachineName.Replace('/', '_'));
         }
         else {
-            if (authentication.CurrentUser == null) {
+            if (authentication == null || authentication.CurrentUser == null) {
                 return null;
             }
             reference = reference.Child("PlayData").Child(authentication.CurrentUser.UserId);            
