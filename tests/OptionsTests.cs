@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// Jobs 16 and 17: achievements, options, leaderboard (top bar buttons and their popups).
+/// Achievements, options, leaderboard (top bar buttons and their popups).
 public class OptionsTests
 {
     const string Top = "Canvas_GameMain/C_TopUIBar/";

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Part-timers (job 11): hiring by gold and by ad, the part-timer screen, work in rooms, levels and experience.
+/// Part-timers: hiring by gold and by ad, the part-timer screen, work in rooms, levels and experience.
 /// </summary>
 public class PartTimerTests
 {

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 12: the report (Business) opened from the office - status, popularity rewards, reopening the business.
+/// The report (Business) opened from the office - status, popularity rewards, reopening the business.
 /// </summary>
 public class ReportTests
 {

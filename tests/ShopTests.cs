@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Shop (job 15): silver for gold, gold by in-app purchase, gold by ad, restore purchases.
+/// Shop: silver for gold, gold by in-app purchase, gold by ad, restore purchases.
 /// </summary>
 public class ShopTests
 {
