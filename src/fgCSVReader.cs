@@ -27,7 +27,7 @@ public class fgCSVReader {
                 foreach (string item in header) {
                     items[item] = string.Empty;
                 }
-                List<jd<string, int>> selected_list = new List<string>(line).Take(header.Count).Select((item, index) => new jd<string, int>(item, index)).ToList();
+                var selected_list = new List<string>(line).Take(header.Count).Select((item, index) => new { value = item, index }).ToList();
                 selected_list.ForEach(item => {
                     items[header[item.index]] = item.value;
                 });
@@ -52,7 +52,7 @@ public class fgCSVReader {
                 foreach (string item in header) {
                     items[item] = string.Empty;
                 }
-                List<jd<string, int>> selected_list = new List<string>(line).Take(header.Count).Select((item, index) => new jd<string, int>(item, index)).ToList();
+                var selected_list = new List<string>(line).Take(header.Count).Select((item, index) => new { value = item, index }).ToList();
                 selected_list.ForEach(item => {
                     items[header[item.index]] = item.value;
                 });
