@@ -39,7 +39,7 @@ public class CloudPlayerPrefs : GenericSingleton<CloudPlayerPrefs>
     {
         bool loadSuccess = false;
         string loadJsonString = string.Empty;
-        yield return StartCoroutine(FireBaseHelper.instance.loadPlayData(category + ".json",
+        yield return StartCoroutine(FirebaseHelper.instance.loadPlayData(category + ".json",
             delegate (bool success, string jsonString)
             {
                 loadSuccess = success;
@@ -111,7 +111,7 @@ public class CloudPlayerPrefs : GenericSingleton<CloudPlayerPrefs>
         {
             if(!GenericSingleton<GameManager>.instance.gameMainFlag)
             {
-                StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
+                StartCoroutine(GenericSingleton<FirebaseHelper>.instance.SignOut());
                 Application.Quit();
             }
             return;
@@ -127,7 +127,7 @@ public class CloudPlayerPrefs : GenericSingleton<CloudPlayerPrefs>
         while (currentSaveRetryCount++ < maximumSaveRetryCount)
         {
             bool saveSuccess = false;
-            yield return StartCoroutine(FireBaseHelper.instance.savePlayData(category + ".json", topic, jsonString, metadata, delegate(bool success)
+            yield return StartCoroutine(FirebaseHelper.instance.savePlayData(category + ".json", topic, jsonString, metadata, delegate(bool success)
             {
                 saveSuccess = success;
             }));
@@ -141,7 +141,7 @@ public class CloudPlayerPrefs : GenericSingleton<CloudPlayerPrefs>
 
                 if (!GenericSingleton<GameManager>.instance.gameMainFlag)
                 {
-                    StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
+                    StartCoroutine(GenericSingleton<FirebaseHelper>.instance.SignOut());
                     Application.Quit();
                 }
                 yield break;

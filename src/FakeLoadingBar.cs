@@ -194,7 +194,7 @@ public class FakeLoadingBar : MonoBehaviour
 		while (currentSignInRetryCount++ < maximumSignInRetryCount) 
         {
 			bool success = false;
-			yield return StartCoroutine (FireBaseHelper.instance.SignIn (delegate(bool success_) {
+			yield return StartCoroutine (FirebaseHelper.instance.SignIn (delegate(bool success_) {
 				success = success_;
 			}));
 			if (success) 

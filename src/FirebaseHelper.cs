@@ -60,7 +60,7 @@ class WaitForTaskCompletion<T> : CustomYieldInstruction where T : WaitForTaskCom
     private T instance;
 }
 
-public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompletionReference {
+public class FirebaseHelper : GenericSingleton<FirebaseHelper>, WaitForTaskCompletionReference {
     FirebaseAuth authentication;
     FirebaseStorage storage;
 
@@ -191,7 +191,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
         Credential credential = GoogleAuthProvider.GetCredential(googleIdToken, googleAccessToken);
 
         Task<FirebaseUser> task = authentication.SignInWithCredentialAsync(credential);
-        yield return new WaitForTaskCompletion<FireBaseHelper>(this, task);
+        yield return new WaitForTaskCompletion<FirebaseHelper>(this, task);
 
         if (task.IsCanceled) {
             Debug.LogError("SignInWithCredentialAsync was canceled.");
@@ -219,7 +219,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
         Credential credential = PlayGamesAuthProvider.GetCredential(playGameServicesAuthCode);
 
         Task<FirebaseUser> task = authentication.SignInWithCredentialAsync(credential);
-        yield return new WaitForTaskCompletion<FireBaseHelper>(this, task);
+        yield return new WaitForTaskCompletion<FirebaseHelper>(this, task);
 
         if (task.IsCanceled) {
             Debug.LogError("SignInWithCredentialAsync was canceled.");
@@ -273,7 +273,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
         Task<byte[]> task = reference.GetBytesAsync(maximumAllowedSize, new StorageProgress<DownloadState>((DownloadState state) => {
             Debug.Log(string.Format("Progress: {0} of {1} bytes transferred.", state.BytesTransferred, state.TotalByteCount));
         }), cancellationTokenSource.Token);
-        yield return new WaitForTaskCompletion<FireBaseHelper>(this, task);
+        yield return new WaitForTaskCompletion<FirebaseHelper>(this, task);
 
         if (task.IsCanceled) {
             Debug.LogError("GetBytesAsync was canceled.");
@@ -381,7 +381,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
         Task<StorageMetadata> task = reference.PutBytesAsync(playDataBuffer, metadataChange, new StorageProgress<UploadState>(delegate (UploadState state) {
             Debug.Log(string.Format("Progress: {0} of {1} bytes transferred.", state.BytesTransferred, state.TotalByteCount));
         }), cancellationTokenSource.Token);
-        yield return new WaitForTaskCompletion<FireBaseHelper>(this, task);
+        yield return new WaitForTaskCompletion<FirebaseHelper>(this, task);
 
         if (task.IsCanceled) {
             Debug.LogError("PutBytesAsync was canceled.");
@@ -461,7 +461,7 @@ public class FireBaseHelper : GenericSingleton<FireBaseHelper>, WaitForTaskCompl
         Task<StorageMetadata> task = reference.PutBytesAsync(userDataBuffer, metadataChange, new StorageProgress<UploadState>(delegate (UploadState state) {
             Debug.Log(string.Format("Progress: {0} of {1} bytes transferred.", state.BytesTransferred, state.TotalByteCount));
         }), cancellationTokenSource.Token);
-        yield return new WaitForTaskCompletion<FireBaseHelper>(this, task);
+        yield return new WaitForTaskCompletion<FirebaseHelper>(this, task);
 
         if (task.IsCanceled) {
             Debug.LogError("PutBytesAsync was canceled.");

@@ -667,7 +667,7 @@ public class GameManager : GenericSingleton<GameManager>
                     () =>
                     {
                         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick, false);
-                        StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
+                        StartCoroutine(GenericSingleton<FirebaseHelper>.instance.SignOut());
                         Application.Quit();
                     }
                 );

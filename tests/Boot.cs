@@ -34,8 +34,8 @@ public static class Boot
         GenericSingleton<GameManager>.instance.turnOffTutorial = !tutorial;
         // Firebase sets itself up on a worker thread after its dependency check; on a device that is done long before sign-in
         UnityHost.Step(1);
-        FieldInfo bucket = typeof(FireBaseHelper).GetField("storageBucketName", BindingFlags.Instance | BindingFlags.NonPublic);
-        SpinWait.SpinUntil(() => bucket.GetValue(GenericSingleton<FireBaseHelper>.instance) != null, 5000);
+        FieldInfo bucket = typeof(FirebaseHelper).GetField("storageBucketName", BindingFlags.Instance | BindingFlags.NonPublic);
+        SpinWait.SpinUntil(() => bucket.GetValue(GenericSingleton<FirebaseHelper>.instance) != null, 5000);
         for (float t = 0; t < seconds && !UnityHost.QuitRequested && !GenericSingleton<GameManager>.instance.gameMainFlag; t += 0.5f)
         {
             UnityHost.Advance(0.5f);

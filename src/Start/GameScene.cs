@@ -79,7 +79,7 @@ public static class GameScene
         SceneKit.Obj<ConstantValueManager>("ConstantValueManager", null);
         SceneKit.Obj<DataController>("DataController", null);
         SceneKit.Obj<CloudPlayerPrefs>("CloudPlayerPrefs", null);
-        SceneKit.Obj<FireBaseHelper>("FireBaseHelper", null);
+        SceneKit.Obj<FirebaseHelper>("FirebaseHelper", null);
         SceneKit.Obj<PlayGameServicesHelper>("PlayGameServicesHelper", null);
         SceneKit.Obj<GoogleSignInHelper>("GoogleSignInHelper", null);
         SceneKit.Obj<ConditionChecker>("ConditionChecker", null);
