@@ -215,10 +215,10 @@ public class Business : MonoBehaviour
         reopenIdea.text             = expansionIdeaDesc;
         silverIncomeBonusRate.text  = string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Knowhow_Description"), 0.1f);
 
-        IEnumerable<int> levelIndexs = from item in rewardConcept where GenericSingleton<GameManager>.instance.userData.GetPopularityReward(item.Key) == 0 select item.Key;
+        IEnumerable<int> levelIndexes = from item in rewardConcept where GenericSingleton<GameManager>.instance.userData.GetPopularityReward(item.Key) == 0 select item.Key;
         int maxLevel = 0;
-        if(levelIndexs.Count() > 0)
-            maxLevel = levelIndexs.Max();
+        if(levelIndexes.Count() > 0)
+            maxLevel = levelIndexes.Max();
 
         if((maxLevel == 0 && GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought() > 0) || (maxLevel > 0 && maxLevel <= GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought())) {
             reopenButton.interactable = true;
@@ -235,7 +235,7 @@ public class Business : MonoBehaviour
         knowhow = BigInteger.Zero;
         idea    = BigInteger.Zero;
 
-        BigDecimal sumKnoewhow = (BigDecimal)0.0f;
+        BigDecimal sumKnowhow = (BigDecimal)0.0f;
         foreach(Room room in GenericSingleton<GameManager>.instance.rooms) {
             if(room.GetRoomData().level == 0) continue;
 
@@ -245,9 +245,9 @@ public class Business : MonoBehaviour
                 if(partTimer.Value.isEmpty) continue;
                 expSkillRate += partTimer.Value.orderExperienceRate;
             }
-            sumKnoewhow += (BigDecimal)((baseKnowhow) * (expSkillRate * 0.01f));
+            sumKnowhow += (BigDecimal)((baseKnowhow) * (expSkillRate * 0.01f));
         }
-        knowhow = (BigInteger)sumKnoewhow;
+        knowhow = (BigInteger)sumKnowhow;
         idea = knowhow / (BigInteger)10; 
     }
 
@@ -290,10 +290,10 @@ public class Business : MonoBehaviour
 
         int maximumFloor = GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought();
         int totalRoomLevel = GenericSingleton<GameManager>.instance.userData.GetRoomData(maximumFloor).level;
-        BigInteger totalsilverIncomePerSeconds = BigInteger.Zero;
+        BigInteger totalSilverIncomePerSeconds = BigInteger.Zero;
         foreach(var room in GenericSingleton<GameManager>.instance.rooms) {
             if(room.GetRoomData() == null || room.GetRoomData().level == 0) continue;
-            totalsilverIncomePerSeconds += room.GetRoomData().silverIncomePerSeconds;
+            totalSilverIncomePerSeconds += room.GetRoomData().silverIncomePerSeconds;
         }
 
         BigInteger accumulateKnowhow = GenericSingleton<GameManager>.instance.userData.totalKnowhow;
@@ -309,7 +309,7 @@ public class Business : MonoBehaviour
 
         reopenStamp.transform.parent.gameObject.SetActive(true);
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectExpansionClick, false);
-        StartCoroutine(ReturnToMainMenuWithCallback(maximumFloor, totalRoomLevel, totalsilverIncomePerSeconds, accumulateKnowhow, delegate {
+        StartCoroutine(ReturnToMainMenuWithCallback(maximumFloor, totalRoomLevel, totalSilverIncomePerSeconds, accumulateKnowhow, delegate {
             GenericSingleton<GameManager>.instance.userData.SetSuperBonusRate((float)GenericSingleton<ConstantValueManager>.instance["오픈빨 배율"]);
             GenericSingleton<GameManager>.instance.userData.superBonusTime = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime;
 

@@ -66,8 +66,8 @@ public class FlowText : MonoBehaviour
             builder.Append(new string(' ', blankCount));
         }
 
-        string combinationKeyworkString = builder.ToString();
-		text.text = combinationKeyworkString;
+        string combinationKeywordString = builder.ToString();
+		text.text = combinationKeywordString;
 
 		originPosition = text.rectTransform.anchoredPosition;
 		originPosition.x = 0;
@@ -76,7 +76,7 @@ public class FlowText : MonoBehaviour
 		Vector2 initSize = text.rectTransform.sizeDelta;
 		float totalSize = 0;
 
-		totalSize = StringUtils.GetSizeOfWord(this.text, combinationKeyworkString);
+		totalSize = StringUtils.GetSizeOfWord(this.text, combinationKeywordString);
 
 		text.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, totalSize);
 
@@ -109,7 +109,7 @@ public class FlowText : MonoBehaviour
                     this.superBonusText.text = bonusTimeText;
                 }
             }
-            moveToTextPositionReletively(-movingPosition * Time.deltaTime);
+            moveToTextPositionRelatively(-movingPosition * Time.deltaTime);
 
 			Vector2 currentPosition = text.rectTransform.anchoredPosition;
 
@@ -125,10 +125,10 @@ public class FlowText : MonoBehaviour
 		text.rectTransform.anchoredPosition = absolutePosition;
 	}
 
-	void moveToTextPositionReletively(Vector2 reletivePosition)
+	void moveToTextPositionRelatively(Vector2 relativePosition)
 	{
 		Vector2 currentPosition = text.rectTransform.anchoredPosition;
-		currentPosition += reletivePosition;
+		currentPosition += relativePosition;
 
 		text.rectTransform.anchoredPosition = currentPosition;
 	}

@@ -26,7 +26,7 @@ public class GameManager : GenericSingleton<GameManager>
 
     #endregion Screen vars
 
-    #region Value Updanter vars
+    #region Value Updater vars
 
     [Space(10f)]
     [Header("Set Components")]
@@ -57,7 +57,7 @@ public class GameManager : GenericSingleton<GameManager>
     [HideInInspector]
     public readonly List<Plant> plants = new List<Plant>();
 
-    #endregion Value Updanter vars
+    #endregion Value Updater vars
 
     [HideInInspector]
     public const string advertisementAndroidGameId = "YOUR_ANDROID_ADS_GAME_ID";
@@ -178,7 +178,7 @@ public class GameManager : GenericSingleton<GameManager>
     //key For the inactive mode.
     private ScreenMode mode;
 
-    private int markettingBonusRateDurationSeconds;
+    private int marketingBonusRateDurationSeconds;
     private int superBonusRateDurationSeconds;
 
     public const bool testMode = false;
@@ -532,7 +532,7 @@ public class GameManager : GenericSingleton<GameManager>
         }
         ShowScreen(GameManager.ScreenMode.Splash);
 
-        markettingBonusRateDurationSeconds = 60 * (int)GenericSingleton<ConstantValueManager>.instance["마케팅 적용 시간(분)"];
+        marketingBonusRateDurationSeconds = 60 * (int)GenericSingleton<ConstantValueManager>.instance["마케팅 적용 시간(분)"];
         superBonusRateDurationSeconds = (int)GenericSingleton<ConstantValueManager>.instance["오픈빨 적용 시간(초)"];
         IsInit = true;
 
@@ -702,7 +702,7 @@ public class GameManager : GenericSingleton<GameManager>
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.marketingAdsTime;
 
                 // 적용 기간만큼 지났으면 보너스 제거
-                if (ts.TotalSeconds >= markettingBonusRateDurationSeconds)
+                if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingAdsBonusRate(1.0f);
                     flag = true;
@@ -714,7 +714,7 @@ public class GameManager : GenericSingleton<GameManager>
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.marketingIdeaTime;
 
                 // 적용 기간만큼 지났으면 보너스 제거
-                if (ts.TotalSeconds >= markettingBonusRateDurationSeconds)
+                if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingIdeaBonusRate(1.0f);
                     flag = true;
@@ -726,7 +726,7 @@ public class GameManager : GenericSingleton<GameManager>
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.marketingGoldTime;
 
                 // 적용 기간만큼 지났으면 보너스 제거
-                if (ts.TotalSeconds >= markettingBonusRateDurationSeconds)
+                if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingGoldBonusRate(1.0f);
                     flag = true;

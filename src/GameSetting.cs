@@ -73,7 +73,7 @@ public class GameSetting : GenericSingleton<GameSetting>
     /// <summary>
     /// 마케팅 룰렛 탭 클릭시 효과음
     /// </summary>
-    public AudioClip effcetMarketingRouletteClick;
+    public AudioClip effectMarketingRouletteClick;
 
     /// <summary>
     /// 마케팅 룰렛 룰렛을 돌릴때 효과음

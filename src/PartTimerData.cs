@@ -186,17 +186,17 @@ public class PartTimerData
 		this.experience += experienceValue;
 
 		// 레벨업 체크
-		bool isLevelUped = CheckLevelUp();
+		bool isLeveledUp = CheckLevelUp();
 
 		GenericSingleton<DataController>.instance.SavePartTimerData(this);
 
-		return isLevelUped;
+		return isLeveledUp;
 	}
 
 	public bool ComposeOtherPartTimer(List<PartTimerData> partTimers)
 	{
 		// 레벨업 체크
-		bool isLevelUped = false;
+		bool isLeveledUp = false;
 
 		// 다른 Concept PartTimer를 섞는 작업
 		foreach (PartTimerData partTimer in partTimers)
@@ -212,7 +212,7 @@ public class PartTimerData
 			// 레벨업 체크
 			if (CheckLevelUp())
 			{
-				isLevelUped = true;
+				isLeveledUp = true;
 			}
 
 			GenericSingleton<GameManager>.instance.RemovePartTimerFromInventory(partTimer, false);
@@ -220,7 +220,7 @@ public class PartTimerData
 
 		GenericSingleton<DataController>.instance.SavePartTimerData(this);
 
-		return isLevelUped;
+		return isLeveledUp;
 	}
 
 	private bool CheckLevelUp()

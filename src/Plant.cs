@@ -130,8 +130,8 @@ public class Plant : MonoBehaviour
             }
         }
 
-        textLevel.color = textFloorfColors[plantData.grade-1];
-        textFloor.color = textFloorfColors[plantData.grade - 1];
+        textLevel.color = textFloorColors[plantData.grade-1];
+        textFloor.color = textFloorColors[plantData.grade - 1];
 
         if (gradeImage != null)
         {
@@ -314,7 +314,7 @@ public class Plant : MonoBehaviour
     public Slider sliderGrade;
 
     public Image floorImage;
-    public Color[] textFloorfColors;
+    public Color[] textFloorColors;
 
     PlantStateMachineManager m_stateMachineManager;
 

@@ -73,11 +73,11 @@ public class PlantData
         int tempGrade = Enumerable.Max(gradeConceptDatas.Keys, key => key);
         int tempStar = Enumerable.Max(gradeConceptDatas[tempGrade].stars_.Keys, key => key);
 
-        var orderdLevelData = from levelData in levelConceptDatas
+        var orderedLevelData = from levelData in levelConceptDatas
                               orderby levelData.Key
                               select levelData;
 
-        foreach (var data in orderdLevelData)
+        foreach (var data in orderedLevelData)
         {
             if (nextLevel <= data.Key)
             {

@@ -106,7 +106,7 @@ public class Reinforce : MonoBehaviour
     private void updateItems()
     {
         //기존 스크롤 위치 보존
-        var scrollPostion = itemScroll.verticalNormalizedPosition;
+        var scrollPosition = itemScroll.verticalNormalizedPosition;
 
         //현재 탭의 강화 데이터
         var reinforceData = GameManager.instance.userData.reinforces;
@@ -147,7 +147,7 @@ public class Reinforce : MonoBehaviour
         //이전에 홀드하던 스크롤 복귀
         if (beforeTabIndex != currentTabIndex)
         {
-            displayedScrollPosition[beforeTabIndex] = scrollPostion;
+            displayedScrollPosition[beforeTabIndex] = scrollPosition;
             itemScroll.verticalNormalizedPosition = displayedScrollPosition[currentTabIndex];
         }
 

@@ -199,7 +199,7 @@ public class ReinforceItem : MonoBehaviour
                         GameManager.instance.userData.SetReinforceAdvanceOrderOutputRateIncreaseBonusRate(targetValue_);
                         break;
                     case 6:
-                        GameManager.instance.userData.SetReinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate(targetValue_);
                         break;
                     case 7:
                         GameManager.instance.userData.SetReinforceAdvanceSilverCostReduceBonusRate(targetValue_);

@@ -31,11 +31,11 @@ public class RoomData
 
         //레벨업에 따른 등급과 별 정보를 딕셔너리 형태로 구성
         this.levelConceptDatas = new Dictionary<int, KeyValuePair<int, int>>();
-        foreach (var gradeConceptData_ in this.gradeConceptDatas)
+        foreach (var gradeConceptData in this.gradeConceptDatas)
         {
-            foreach (var starConcepyData_ in gradeConceptData_.Value.stars_)
+            foreach (var starConceptData in gradeConceptData.Value.stars_)
             {
-                this.levelConceptDatas.Add(starConcepyData_.Value, new KeyValuePair<int, int>(gradeConceptData_.Key, starConcepyData_.Key));
+                this.levelConceptDatas.Add(starConceptData.Value, new KeyValuePair<int, int>(gradeConceptData.Key, starConceptData.Key));
             }
         }
         //--
@@ -290,7 +290,7 @@ public class RoomData
         this.silverIncomeFrequencyBonusRate = 100;
 
         //강화 보너스 추가
-        this.silverIncomeFrequencyBonusRate += GenericSingleton<GameManager>.instance.userData.reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate;
+        this.silverIncomeFrequencyBonusRate += GenericSingleton<GameManager>.instance.userData.reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate;
 
         this.silverIncomeFrequency = this.roomConceptData.startSilverIncomeFrequency_ * (this.silverIncomeFrequencyBonusRate / 100) / (float)System.Math.Pow(2f, this.accumulateStar);
 

@@ -11,7 +11,7 @@ public class UISample : MonoBehaviour
     private Text text;
 
     [SerializeField]
-    private DamageCalculator damageCalulator;
+    private DamageCalculator damageCalculator;
 
     [SerializeField]
     private Hero myHero;
@@ -21,6 +21,6 @@ public class UISample : MonoBehaviour
 
     void Update()
     {
-        text.text = "Damage=" + damageCalulator.Calc(myHero, enemyHero).ToString("0.00");
+        text.text = "Damage=" + damageCalculator.Calc(myHero, enemyHero).ToString("0.00");
     }
 }

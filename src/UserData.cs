@@ -52,7 +52,7 @@ public class UserData
     private const string reinforceAdvanceAdditionalPartTimerSlotCountKey = "userData_reinforceAdvanceAdditionalPartTimerSlotCount";
     private const string reinforceAdvanceOrderOutputRateDecreaseBonusRateKey = "userData_reinforceAdvanceOrderOutputRateDecreaseBonusRate";
     private const string reinforceAdvanceOrderOutputRateIncreaseBonusRateKey = "userData_reinforceAdvanceOrderOutputRateIncreaseBonusRate";
-    private const string reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRateKey = "userData_reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate";
+    private const string reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRateKey = "userData_reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate";
     private const string reinforceAdvanceSilverCostReduceBonusRateKey = "userData_reinforceAdvanceSilverCostReduceBonusRate";
     private const string reinforceAdvanceBreakIncomeRateIncreaseBonusRateKey = "userData_reinforceAdvanceBreakIncomeRateIncreaseBonusRate";
     private const string purchaseCountKeyPrefix = "userData_purchaseCount_";
@@ -126,7 +126,7 @@ public class UserData
     public int reinforceAdvanceAdditionalPartTimerSlotCount { get; private set; } // 직원 슬롯 수 증가.
     public float reinforceAdvanceOrderOutputRateDecreaseBonusRate { get; private set; } // 업무 발생 확률 감소.
     public float reinforceAdvanceOrderOutputRateIncreaseBonusRate { get; private set; } // 업무 발생 확률 증가.
-    public float reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate { get; private set; } // 은화 수입 빈도 감소.
+    public float reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate { get; private set; } // 은화 수입 빈도 감소.
     public float reinforceAdvanceSilverCostReduceBonusRate { get; private set; } // 은화 소모량 감소.
     public float reinforceAdvanceBreakIncomeRateIncreaseBonusRate { get; private set; } // 쉬는 시간 수입 증가율 증가.
     public Dictionary<string, int> purchaseCount { get; private set; } = new Dictionary<string, int>(); // 구매 횟수.
@@ -395,8 +395,8 @@ public class UserData
                 CloudPlayerPrefs.SetString("play", reinforceAdvanceOrderOutputRateIncreaseBonusRateKey, "0");
 
             // 은화 수입 빈도 감소.
-            if (string.IsNullOrEmpty(CloudPlayerPrefs.GetString("play", reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRateKey, string.Empty)))
-                CloudPlayerPrefs.SetString("play", reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRateKey, "0");
+            if (string.IsNullOrEmpty(CloudPlayerPrefs.GetString("play", reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRateKey, string.Empty)))
+                CloudPlayerPrefs.SetString("play", reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRateKey, "0");
             
             // 은화 소모량 감소.
             if (string.IsNullOrEmpty(CloudPlayerPrefs.GetString("play", reinforceAdvanceSilverCostReduceBonusRateKey, string.Empty)))
@@ -544,7 +544,7 @@ public class UserData
         reinforceAdvanceOrderOutputRateIncreaseBonusRate = float.Parse(CloudPlayerPrefs.GetString("play", reinforceAdvanceOrderOutputRateIncreaseBonusRateKey, "0"));
 
         // 은화 수입 빈도 감소.
-        reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate = float.Parse(CloudPlayerPrefs.GetString("play", reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRateKey, "0"));
+        reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate = float.Parse(CloudPlayerPrefs.GetString("play", reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRateKey, "0"));
         
         // 은화 소모량 감소.
         reinforceAdvanceSilverCostReduceBonusRate = float.Parse(CloudPlayerPrefs.GetString("play", reinforceAdvanceSilverCostReduceBonusRateKey, "0"));
@@ -1204,10 +1204,10 @@ public class UserData
     /// 강화: 은화 수입 빈도 감소.
     /// </summary>
     /// <param name="value">감소율.</param>
-    public void SetReinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate(float value)
+    public void SetReinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate(float value)
     {
-        reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate = value;
-        CloudPlayerPrefs.SetString("play", reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRateKey, reinforceAdvanceSilverIncomeFrequenceDecreaseBonusRate.ToString());
+        reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate = value;
+        CloudPlayerPrefs.SetString("play", reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRateKey, reinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate.ToString());
     }
 
     /// <summary>

@@ -285,7 +285,7 @@ public static class FloorScene
         plant.imageStars = stars;
         plant.sliderGrade = sliderGrade;
         plant.sliderCoinMaking = sliderPower;
-        plant.textFloorfColors = gradeColors;
+        plant.textFloorColors = gradeColors;
         return plant;
     }
 

@@ -18,7 +18,7 @@ public static class SamplesScene
         SceneKit.Set(ui, "text", ui.gameObject.AddComponent<Text>());
         SceneKit.Set(ui, "myHero", BuildHero("MyHero", canvas, 5, 50f, 20f));
         SceneKit.Set(ui, "enemyHero", BuildHero("EnemyHero", canvas, 3, 40f, 10f));
-        SceneKit.Set(ui, "damageCalulator", Formula(new DamageCalculator(), "Max(0, myAttack * (1 + (myHeroLevel - enemyHeroLevel) / 10) - enemyBlock)"));
+        SceneKit.Set(ui, "damageCalculator", Formula(new DamageCalculator(), "Max(0, myAttack * (1 + (myHeroLevel - enemyHeroLevel) / 10) - enemyBlock)"));
 
         // 주사위: 버튼 -> DiceRoll.OnRoll
         DiceRoll dice = SceneKit.Obj<DiceRoll>("Dice", canvas);
