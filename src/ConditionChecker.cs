@@ -116,7 +116,7 @@ class DuplicatedConditionExecutor : ConditionExecutor
             .Select(g => new { g, count = g.Count() })
             .Select(a => new { concept = a.g.First().concept, count = a.count });
 
-        var conceptMaxCount = duplicates.Max(concept => concept.count);
+        var conceptMaxCount = duplicates.Max(duplicate => duplicate.count);
         
         if (arguments.ContainsKey("count"))
         {

@@ -306,16 +306,16 @@ public class DialogManager : GenericSingleton<DialogManager>
             // dialog condition story flow
             if (dialog.Value.haveCompletedStories.Count > 0)
             {
-                var isNoneEmptyStory = true;
+                var allStoriesCompleted = true;
                 foreach (var story in dialog.Value.haveCompletedStories)
                 {
                     if (CloudPlayerPrefs.GetInt("play", "dialog_" + story + "_played", 0) == 0)
                     {
-                        isNoneEmptyStory = false;
+                        allStoriesCompleted = false;
                         break;
                     }
                 }
-                if (isNoneEmptyStory == false)
+                if (allStoriesCompleted == false)
                 {
                     continue;
                 }
@@ -374,16 +374,16 @@ public class DialogManager : GenericSingleton<DialogManager>
             // dialog condition current data (context)
             if (dialog.Value.conditions.states.Count > 0)
             {
-                var isNoneEmptyState = true;
+                var allStatesMet = true;
                 foreach (var state in dialog.Value.conditions.states)
                 {
                     if (GenericSingleton<ConditionChecker>.instance.run(state) == false)
                     {
-                        isNoneEmptyState = false;
+                        allStatesMet = false;
                         break;
                     }
                 }
-                if (isNoneEmptyState == false)
+                if (allStatesMet == false)
                 {
                     continue;
                 }

@@ -250,10 +250,10 @@ public class FakeLoadingBar : MonoBehaviour
             CloudPlayerPrefs.DeleteAll("play");
 		}
 
-		int currentMajor = 0, currentMinor = 0, currentMaintenance = 0, currentDistNum = 0, currentBuildNum = 0;
-		string currentDistIden = string.Empty;
-		bool versionCheck = parseVersionString(CloudPlayerPrefs.GetString("play", "saved_game_version", string.Empty), ref currentMajor, ref currentMinor, ref currentMaintenance, ref currentDistIden, ref currentDistNum, ref currentBuildNum);
-		processByVersion(currentBuildNum, versionCheck);
+		int savedMajor = 0, savedMinor = 0, savedMaintenance = 0, savedDistNum = 0, savedBuildNum = 0;
+		string savedDistIden = string.Empty;
+		bool versionCheck = parseVersionString(CloudPlayerPrefs.GetString("play", "saved_game_version", string.Empty), ref savedMajor, ref savedMinor, ref savedMaintenance, ref savedDistIden, ref savedDistNum, ref savedBuildNum);
+		processByVersion(savedBuildNum, versionCheck);
 
 		bool _bgmMute = bool.Parse(CloudPlayerPrefs.GetString("play", "option_BgmMute", false.ToString()));
 		GenericSingleton<BGMPlayer>.instance.Mute = _bgmMute;

@@ -563,15 +563,15 @@ public class GameManager : GenericSingleton<GameManager>
 
             if (gameMainFlag == true)
             {
-                int now = (GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - DateTime.MinValue).Days;
-                if (userData.lastAttendanceDate < now)
+                int today = (GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - DateTime.MinValue).Days;
+                if (userData.lastAttendanceDate < today)
                 {
-                    userData.SetLastAttendanceDate(now);
+                    userData.SetLastAttendanceDate(today);
                     userData.AddCumulativeAttendanceCount(1);
                 }
-                else if (userData.lastAttendanceDate > now)
+                else if (userData.lastAttendanceDate > today)
                 {
-                    userData.SetLastAttendanceDate(now);
+                    userData.SetLastAttendanceDate(today);
                     userData.SetCumulativeAttendanceCount(1);
                 }
             }
@@ -694,7 +694,7 @@ public class GameManager : GenericSingleton<GameManager>
         #region marketing, superAds Duration time
 
         {
-            bool flag = false;
+            bool marketingBonusExpired = false;
 
             // 마케팅 시간체크
             if (GenericSingleton<GameManager>.instance.userData.marketingAdsBonusRate > 1.0f)
@@ -705,7 +705,7 @@ public class GameManager : GenericSingleton<GameManager>
                 if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingAdsBonusRate(1.0f);
-                    flag = true;
+                    marketingBonusExpired = true;
                 }
             }
 
@@ -717,7 +717,7 @@ public class GameManager : GenericSingleton<GameManager>
                 if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingIdeaBonusRate(1.0f);
-                    flag = true;
+                    marketingBonusExpired = true;
                 }
             }
 
@@ -729,11 +729,11 @@ public class GameManager : GenericSingleton<GameManager>
                 if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingGoldBonusRate(1.0f);
-                    flag = true;
+                    marketingBonusExpired = true;
                 }
             }
 
-            bool flag_SuperBonusRate = false;
+            bool superBonusExpired = false;
             if (GenericSingleton<GameManager>.instance.userData.superBonusRate > 1.0f)
             {
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.superBonusTime;
@@ -744,12 +744,12 @@ public class GameManager : GenericSingleton<GameManager>
                     GenericSingleton<GameManager>.instance.userData.SetSuperBonusRate(1.0f);
 
                     openBonusPanel.GetComponent<Animator>().SetBool("isOpened", false);
-                    flag_SuperBonusRate = true;
+                    superBonusExpired = true;
                 }
             }
 
             // 마케팅 Ads or Idea or Gold 가 만료되면?!?!?!
-            if(flag || flag_SuperBonusRate)
+            if(marketingBonusExpired || superBonusExpired)
             {
                 // 갱신해줘야 하더라 요놈들
                 foreach(var r in rooms)

@@ -235,10 +235,10 @@ public class Marketing : MonoBehaviour
 
 		if (Advertisement.IsReady("rewardedVideo"))
 		{
-			ShowOptions so = new ShowOptions();
-			so.resultCallback = HandleShowResult;
+			ShowOptions options = new ShowOptions();
+			options.resultCallback = HandleShowResult;
 
-			Advertisement.Show("rewardedVideo", so);
+			Advertisement.Show("rewardedVideo", options);
 		}
 		else
 		{
@@ -322,10 +322,10 @@ public class Marketing : MonoBehaviour
 		
 		if (Advertisement.IsReady("rewardedVideo"))
 		{
-			ShowOptions so = new ShowOptions();
-			so.resultCallback = HandleShowResult;
+			ShowOptions options = new ShowOptions();
+			options.resultCallback = HandleShowResult;
 
-			Advertisement.Show("rewardedVideo", so);
+			Advertisement.Show("rewardedVideo", options);
 		}
 		else
 		{

@@ -90,20 +90,20 @@ public class Office : MonoBehaviour
     DateTime ADtime;
     void Update()
     {
-        GameObject go1 = transform.Find("Secretary").gameObject;
-        GameObject go2 = transform.Find("GuideMent ").gameObject;
-        GameObject go3 = transform.Find("Image_Ballon").gameObject;
+        GameObject secretary = transform.Find("Secretary").gameObject;
+        GameObject guideMent = transform.Find("GuideMent ").gameObject;
+        GameObject balloonImage = transform.Find("Image_Ballon").gameObject;
         if (GenericSingleton<DialogManager>.instance.playingDialogs.Count > 0)
         {
-            if (go1.activeSelf) go1.SetActive(false);
-            if (go2.activeSelf) go2.SetActive(false);
-            if (go3.activeSelf) go3.SetActive(false);
+            if (secretary.activeSelf) secretary.SetActive(false);
+            if (guideMent.activeSelf) guideMent.SetActive(false);
+            if (balloonImage.activeSelf) balloonImage.SetActive(false);
         }
         else
         {
-            if (!go1.activeSelf) go1.SetActive(true);
-            if (!go2.activeSelf) go2.SetActive(true);
-            if (!go3.activeSelf) go3.SetActive(true);
+            if (!secretary.activeSelf) secretary.SetActive(true);
+            if (!guideMent.activeSelf) guideMent.SetActive(true);
+            if (!balloonImage.activeSelf) balloonImage.SetActive(true);
         }
 
         if ((GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.officeAdsTime).TotalSeconds > watchingAdDuration || buttonPartTimerAdHire.GetComponent<Canvas>() != null)

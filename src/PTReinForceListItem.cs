@@ -46,8 +46,8 @@ public class PTReinForceListItem: MonoBehaviour
 
         string title = "직원 합성";
         string description = "직원을 합성 하시겠습니까? <color=#ff0000ff>(복구불가)</color>";
-        Sprite result = TextureManager.loadAtlasOfSprite("AtlasIMG/parttimer_atlas|" + partTimerData.concept.icon_);
-        GenericSingleton<GameManager>.instance.ShowCommonPopup(title, description, result, false, false,
+        Sprite icon = TextureManager.loadAtlasOfSprite("AtlasIMG/parttimer_atlas|" + partTimerData.concept.icon_);
+        GenericSingleton<GameManager>.instance.ShowCommonPopup(title, description, icon, false, false,
             () =>
             {
                 //직원합성 실행

@@ -19,8 +19,8 @@ public class PartTimerData
 		// 무조건 최대 레벨
 		if (maximumLevelConcept == null)
 		{
-			var key_ = GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts.Max(level => { return level.Key; });
-            maximumLevelConcept = GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts[key_];
+			var maximumLevel = GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts.Max(level => { return level.Key; });
+            maximumLevelConcept = GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts[maximumLevel];
         }
 	}
 
@@ -146,35 +146,35 @@ public class PartTimerData
 	public void SetLevelWithAdsRate()
 	{
 		// 광고 레벨 획득 확률에 따라 레벨을 가져온다
-		var tempLevelList = new List<int>();
+		var weightedLevels = new List<int>();
 
-		foreach (var temp in GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts)
+		foreach (var levelEntry in GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts)
 		{
-			int weight = (int)(temp.Value.pickUpWithAdsRate_ * 100);
+			int weight = (int)(levelEntry.Value.pickUpWithAdsRate_ * 100);
 			for (int j = 0; j < weight; j++)
 			{
-				tempLevelList.Add(temp.Key);
+				weightedLevels.Add(levelEntry.Key);
 			}
 		}
 
-		SetLevel(tempLevelList[UnityEngine.Random.Range(0, tempLevelList.Count)]);
+		SetLevel(weightedLevels[UnityEngine.Random.Range(0, weightedLevels.Count)]);
 	}
 
 	public void SetLevelWithGoldRate()
 	{
 		// 골드 레벨 획득 확률에 따라 레벨을 가져온다
-		var tempLevelList = new List<int>();
+		var weightedLevels = new List<int>();
 
-		foreach (var temp in GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts)
+		foreach (var levelEntry in GenericSingleton<GameManager>.instance.userData.partTimerLevelConcepts)
 		{
-			int weight = (int)(temp.Value.pickUpWithGoldRate_ * 100);
+			int weight = (int)(levelEntry.Value.pickUpWithGoldRate_ * 100);
 			for (int j = 0; j < weight; j++)
 			{
-				tempLevelList.Add(temp.Key);
+				weightedLevels.Add(levelEntry.Key);
 			}
 		}
 
-		SetLevel(tempLevelList[UnityEngine.Random.Range(0, tempLevelList.Count)]);
+		SetLevel(weightedLevels[UnityEngine.Random.Range(0, weightedLevels.Count)]);
 	}
 
 	public bool DoWork()

@@ -131,17 +131,17 @@ public class PartTimerDetail : MonoBehaviour
         proSlider.value = pt.skill * 100 / 255f;
 
         BigInteger nowLevelExperience = 0;
-        BigInteger nextLevelExperience = 0;
+        BigInteger levelStartExperience = 0;
         BigInteger maximumLevelExperieince = 0;
-        BigInteger minimumLevelExperience = 0;
+        BigInteger levelNeedExperience = 0;
 
         nowLevelExperience = (BigInteger)pt.experience;
-        nextLevelExperience = (BigInteger)pt.levelConcept.maximumExperience_ - (BigInteger)pt.levelConcept.needExperience_;
+        levelStartExperience = (BigInteger)pt.levelConcept.maximumExperience_ - (BigInteger)pt.levelConcept.needExperience_;
         maximumLevelExperieince = (BigInteger)(pt.levelConcept.maximumExperience_);
-        minimumLevelExperience = (BigInteger)pt.levelConcept.needExperience_;
+        levelNeedExperience = (BigInteger)pt.levelConcept.needExperience_;
 
         // EXP Bar Set
-        expSlider.value = BigInteger.ToInt64((nowLevelExperience - nextLevelExperience) * (BigInteger)10000 / (BigInteger)(minimumLevelExperience)) / 100f;
+        expSlider.value = BigInteger.ToInt64((nowLevelExperience - levelStartExperience) * (BigInteger)10000 / (BigInteger)(levelNeedExperience)) / 100f;
 
         image_.sprite = TextureManager.loadAtlasOfSprite("MainUI/"+pt.concept.image_);
 

@@ -4,19 +4,19 @@ using UnityEngine.UI;
 public class PlantComplainState : PlantStateMachine
 {
     Color oriColor;
-    Color oriRoomColor;
-    bool isUp2;
+    Color oriFloorColor;
+    bool isUp;
 
     public override void Enter()
     {
         m_currTime = 0f;
 
-        oriRoomColor = m_owner.floorImage.color;
+        oriFloorColor = m_owner.floorImage.color;
     }
 
     public override void Exit()
     {
-        m_owner.floorImage.color = oriRoomColor;
+        m_owner.floorImage.color = oriFloorColor;
     }
 
     public override void UpdateFrame()
@@ -33,28 +33,28 @@ public class PlantComplainState : PlantStateMachine
     void UpdatePlant()
     {
         Image floorImage = m_owner.floorImage;
-        float color = 0.01f;
+        float alphaStep = 0.01f;
 
-        if (isUp2)
+        if (isUp)
         {
-            if ((floorImage.color.a + color) < 0.4f)
+            if ((floorImage.color.a + alphaStep) < 0.4f)
             {
-                floorImage.color = new Color(floorImage.color.r, floorImage.color.g, floorImage.color.b, floorImage.color.a + color);
+                floorImage.color = new Color(floorImage.color.r, floorImage.color.g, floorImage.color.b, floorImage.color.a + alphaStep);
             }
             else
             {
-                isUp2 = (isUp2) ? false : true;
+                isUp = (isUp) ? false : true;
             }
         }
         else
         {
-            if ((floorImage.color.a - color) > 0f)
+            if ((floorImage.color.a - alphaStep) > 0f)
             {
-                floorImage.color = new Color(floorImage.color.r, floorImage.color.g, floorImage.color.b, floorImage.color.a - color);
+                floorImage.color = new Color(floorImage.color.r, floorImage.color.g, floorImage.color.b, floorImage.color.a - alphaStep);
             }
             else
             {
-                isUp2 = (isUp2) ? false : true;
+                isUp = (isUp) ? false : true;
             }
         }
     }

@@ -9,17 +9,17 @@ public class PlantStateMachineManager : MonoBehaviour
     
     public void Init(Plant owner)
     {
-        PlantStateMachine s = null;
+        PlantStateMachine instance = null;
         string typeName = owner.GetType().Name;
 
         m_states = new PlantStateMachine[4];
 
         for (PlantStateIndex i = PlantStateIndex.Idle; (int)i < 4; ++i)
         {
-            Util.CreateInstanceToString(ref s, string.Format(typeName + "{0}State", i.ToString()));
-            s.Init(i, owner);
+            Util.CreateInstanceFromString(ref instance, string.Format(typeName + "{0}State", i.ToString()));
+            instance.Init(i, owner);
 
-            m_states[(int)i] = s;
+            m_states[(int)i] = instance;
         }
     }
 

@@ -133,7 +133,7 @@ public class Purchase : MonoBehaviour
             incomePerSecondTotal += income;
         }
 
-        using (var etor = this.silverObjects.Select((silverObject, index) =>
+        using (var enumerator = this.silverObjects.Select((silverObject, index) =>
         {
             return new
             {
@@ -142,9 +142,9 @@ public class Purchase : MonoBehaviour
             };
         }).GetEnumerator())
         {
-            while (etor.MoveNext())
+            while (enumerator.MoveNext())
             {
-                var item = etor.Current;
+                var item = enumerator.Current;
 
                 IEnumerable<PurchaseConceptData> conceptSeq = this.concept.Values.Where(concept =>
                 {

@@ -28,7 +28,7 @@ public class ReinforceData
                 currentLevels.Add(type, new Dictionary<int, int>());
             }
 
-            var item_ = new ReinforceConceptData
+            var concept = new ReinforceConceptData
             {
                 category_ = index / 10000 % 1000,
                 order_ = string.IsNullOrEmpty(item["순서"]) ? 0 : int.Parse(item["순서"]),
@@ -41,16 +41,16 @@ public class ReinforceData
                 enableAmount_ = BigInteger.Parse(item["해금기준(노하우)"])
             };
 
-            if (!units[type].ContainsKey(item_.category_))
+            if (!units[type].ContainsKey(concept.category_))
             {
-                units[type].Add(item_.category_, new Dictionary<int, ReinforceConceptData>());
+                units[type].Add(concept.category_, new Dictionary<int, ReinforceConceptData>());
 
                 int currentLevel = 0;
-                if (CloudPlayerPrefs.HasKey("play", currentLevelPrefix + $"{type}" + item_.category_))
-                    currentLevel = int.Parse(CloudPlayerPrefs.GetString("play", currentLevelPrefix + $"{type}" + item_.category_, "0"));
-                currentLevels[type].Add(item_.category_, currentLevel);
+                if (CloudPlayerPrefs.HasKey("play", currentLevelPrefix + $"{type}" + concept.category_))
+                    currentLevel = int.Parse(CloudPlayerPrefs.GetString("play", currentLevelPrefix + $"{type}" + concept.category_, "0"));
+                currentLevels[type].Add(concept.category_, currentLevel);
             }
-            units[type][item_.category_].Add(item_.step_, item_);
+            units[type][concept.category_].Add(concept.step_, concept);
         });
     }
 

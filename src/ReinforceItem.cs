@@ -116,7 +116,7 @@ public class ReinforceItem : MonoBehaviour
         EffectPlayer.instance.Play(GameSetting.instance.effectCommonClick);
 
         var currentLevel = GameManager.instance.userData.reinforces.GetLevel(type, category) + 1;
-        var targetValue_ = GameManager.instance.userData.reinforces.units[type][category][currentLevel].effectValue_;
+        var targetEffectValue = GameManager.instance.userData.reinforces.units[type][category][currentLevel].effectValue_;
         var targetAmount = GameManager.instance.userData.reinforces.units[type][category][currentLevel].purchaseAmount_;
 
         var currentValue = getCurrentValue();
@@ -137,42 +137,42 @@ public class ReinforceItem : MonoBehaviour
                 switch (category)
                 {
                     case 1:
-                        GameManager.instance.userData.SetReinforceBasicPartTimerProcessingSpeedPerOrderBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceBasicPartTimerProcessingSpeedPerOrderBonusRate(targetEffectValue);
                         break;
                     case 2:
-                        GameManager.instance.userData.SetReinforceBasicSilverIncomeBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceBasicSilverIncomeBonusRate(targetEffectValue);
                         break;
                     case 3:
-                        GameManager.instance.userData.SetReinforceBasicPowerGenerationBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceBasicPowerGenerationBonusRate(targetEffectValue);
                         break;
                     case 4:
                         for (int i = 1; i <= 6; i++)
                         {
-                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetValue_, i);
+                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetEffectValue, i);
                         }
                         break;
                     case 5:
                         for (int i = 7; i <= 12; i++)
                         {
-                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetValue_, i);
+                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetEffectValue, i);
                         }
                         break;
                     case 6:
                         for (int i = 13; i <= 18; i++)
                         {
-                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetValue_, i);
+                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetEffectValue, i);
                         }
                         break;
                     case 7:
                         for (int i = 19; i <= 24; i++)
                         {
-                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetValue_, i);
+                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetEffectValue, i);
                         }
                         break;
                     case 8:
                         for (int i = 25; i <= 30; i++)
                         {
-                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetValue_, i);
+                            GameManager.instance.userData.SetReinforceBasicFloorSilverIncomeBonusRate(targetEffectValue, i);
                         }
                         break;
                 }
@@ -184,28 +184,28 @@ public class ReinforceItem : MonoBehaviour
                 switch (category)
                 {
                     case 1:
-                        GameManager.instance.userData.SetReinforceAdvanceSilverIncomeBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceSilverIncomeBonusRate(targetEffectValue);
                         break;
                     case 2:
-                        GameManager.instance.userData.SetReinforceAdvancePowerGenerationBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvancePowerGenerationBonusRate(targetEffectValue);
                         break;
                     case 3:
-                        GameManager.instance.userData.SetReinforceAdvanceAdditionalPartTimerSlotCount((int)targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceAdditionalPartTimerSlotCount((int)targetEffectValue);
                         break;
                     case 4:
-                        GameManager.instance.userData.SetReinforceAdvanceOrderOutputRateDecreaseBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceOrderOutputRateDecreaseBonusRate(targetEffectValue);
                         break;
                     case 5:
-                        GameManager.instance.userData.SetReinforceAdvanceOrderOutputRateIncreaseBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceOrderOutputRateIncreaseBonusRate(targetEffectValue);
                         break;
                     case 6:
-                        GameManager.instance.userData.SetReinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceSilverIncomeFrequencyDecreaseBonusRate(targetEffectValue);
                         break;
                     case 7:
-                        GameManager.instance.userData.SetReinforceAdvanceSilverCostReduceBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceSilverCostReduceBonusRate(targetEffectValue);
                         break;
                     case 8:
-                        GameManager.instance.userData.SetReinforceAdvanceBreakIncomeRateIncreaseBonusRate(targetValue_);
+                        GameManager.instance.userData.SetReinforceAdvanceBreakIncomeRateIncreaseBonusRate(targetEffectValue);
                         break;
                 }
                 CloudPlayerPrefs.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.GoldUse, null,
@@ -220,9 +220,9 @@ public class ReinforceItem : MonoBehaviour
         }
 
         GameManager.instance.userData.UpdatePartTimerSlotCount();
-        var thePartTimersFor = GameManager.instance.userData.GetAllPartTimerDatas();
-        if (thePartTimersFor != null)
-            foreach (PartTimerData data in thePartTimersFor.Values)
+        var partTimerDatas = GameManager.instance.userData.GetAllPartTimerDatas();
+        if (partTimerDatas != null)
+            foreach (PartTimerData data in partTimerDatas.Values)
                 data.SetLevel(data.level, data.experience);
         foreach (Room room in GameManager.instance.rooms)
         {

@@ -41,7 +41,7 @@ public class Room : MonoBehaviour
 	private GameObject gameMainPanel;
 
 	private bool isInit = false;
-	private int randCrapNum = 0;
+	private int crapCount = 0;
 	private int preGrade = 0;
 	private int preStar = -1;
 
@@ -380,11 +380,11 @@ public class Room : MonoBehaviour
 		roomData = GenericSingleton<GameManager>.instance.userData.GetRoomData (floor);
 
 		// set npc image
-		foreach (Image iter in npcImages) {
-			iter.sprite = TextureManager.loadRandomAtlasOfSprite ("AtlasIMG/customer_atlas");
+		foreach (Image npcImage in npcImages) {
+			npcImage.sprite = TextureManager.loadRandomAtlasOfSprite ("AtlasIMG/customer_atlas");
 		}
 
-		Sprite atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
+		Sprite crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
 
 		int rand = 0;
 		orderObject = new GameObject[roomData.roomConceptData.maximumOrderCount_];
@@ -394,19 +394,19 @@ public class Room : MonoBehaviour
 			rand = UnityEngine.Random.Range (0, 4);
 			switch(rand) {
 			case 0:
-				atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
+				crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
 				break;
 			case 1:
-				atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_B");
+				crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_B");
 				break;
 			case 2:
-				atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_C");
+				crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_C");
 				break;
 			case 3:
-				atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_D");
+				crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_D");
 				break;
 			}
-			orderObject [i-1].GetComponent<Image> ().sprite = atlaseCrap;
+			orderObject [i-1].GetComponent<Image> ().sprite = crapSprite;
 			
 			orderObject [i-1].SetActive (false);
 		}
@@ -486,14 +486,14 @@ public class Room : MonoBehaviour
 				if(partTimerData.Value.isEmpty == false)
 					criticalRateSum += partTimerData.Value.criticalGainRate;
 			}
-			int massPurchase = 1;
-			if (roomData.currentOrderCount < massPurchase)
-					massPurchase = roomData.currentOrderCount;
+			int solvedOrderCount = 1;
+			if (roomData.currentOrderCount < solvedOrderCount)
+					solvedOrderCount = roomData.currentOrderCount;
 
 			float moneyWeight = (float)GenericSingleton<ConstantValueManager>.instance["업무 처리 은화"] * 100; 
 			float ideaWeight = (float)GenericSingleton<ConstantValueManager>.instance["업무 처리 아이디어"] * 100;
 			float goldWeight = (float)GenericSingleton<ConstantValueManager>.instance["업무 처리 금화"] * 100;
-            for(int i = 0; i < massPurchase; ++i) {
+            for(int i = 0; i < solvedOrderCount; ++i) {
 
 				float proportion = UnityEngine.Random.value * (moneyWeight + ideaWeight + goldWeight);
 
@@ -520,15 +520,15 @@ public class Room : MonoBehaviour
 					kind = "Gold";
 				}
 
-                var prev = orderObject[roomData.currentOrderCount - 1].transform;
+                var solvedOrder = orderObject[roomData.currentOrderCount - 1].transform;
 
                 if (gameObject.activeInHierarchy)
                 {
                     var coinAnim = GameObject.Instantiate(coinAnimation);
                     coinAnim.transform.SetParent(transform.Find("Inside_State"));
 
-                    coinAnim.transform.position = prev.position;
-                    coinAnim.transform.rotation = prev.rotation;
+                    coinAnim.transform.position = solvedOrder.position;
+                    coinAnim.transform.rotation = solvedOrder.rotation;
 
                     GameObject.Destroy(coinAnim, 1.5f);
 
@@ -541,7 +541,7 @@ public class Room : MonoBehaviour
                     coinAnim.transform.Find("CoinFx_Ani/CoinFx_Score").GetComponent<Text>().text = score;
                 }
 
-                prev.gameObject.SetActive(false);
+                solvedOrder.gameObject.SetActive(false);
                 roomData.currentOrderCount--;
 
                 foreach (var partTimerData in roomData.partTimerDatas)
@@ -565,7 +565,7 @@ public class Room : MonoBehaviour
 
             GenericSingleton<DataController>.instance.SaveRoomData(roomData);
         
-            GenericSingleton<GameManager>.instance.userData.AddTotalSolvedOrder(massPurchase);
+            GenericSingleton<GameManager>.instance.userData.AddTotalSolvedOrder(solvedOrderCount);
         
             GenericSingleton<EffectPlayer>.instance.Play (GenericSingleton<GameSetting>.instance.effectRoomOrderClick);
 
@@ -592,16 +592,16 @@ public class Room : MonoBehaviour
 
 	public void UpdateOrderDisplay() {
 		sliderOrder.value = roomData.currentOrderCount;
-		randCrapNum = roomData.currentOrderCount;
+		crapCount = roomData.currentOrderCount;
 
-		for (int i = 0; i < randCrapNum; i++) {
+		for (int i = 0; i < crapCount; i++) {
 			orderObject [i].SetActive (true);
 		}
 
         if (gameObject.activeInHierarchy)
         {
-            if (randCrapNum > 0)
-                orderObject[randCrapNum - 1].transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
+            if (crapCount > 0)
+                orderObject[crapCount - 1].transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
 
             randomCrapImageSet();
             StartCoroutine(scaleAnimation());
@@ -809,25 +809,25 @@ public class Room : MonoBehaviour
     }
 
 	private void randomCrapImageSet() {
-		Sprite atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
+		Sprite crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
 		int rand = 0;
 		rand = UnityEngine.Random.Range (0, 4);
 		switch(rand) {
 		case 0:
-			atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
+			crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
 			break;
 		case 1:
-			atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_B");
+			crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_B");
 			break;
 		case 2:
-			atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_C");
+			crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_C");
 			break;
 		case 3:
-			atlaseCrap = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_D");
+			crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_D");
 			break;
 		}
-		if (randCrapNum < 10)
-			orderObject [randCrapNum].GetComponent<Image> ().sprite = atlaseCrap;
+		if (crapCount < 10)
+			orderObject [crapCount].GetComponent<Image> ().sprite = crapSprite;
 	}
 
 	private void shuffleCrap() {
@@ -835,18 +835,18 @@ public class Room : MonoBehaviour
 
 		Vector3[] orderObjectDefaultPosition = new Vector3[maximumOrderCount];
 		bool[] orderObjectDefaultPositionTurn = new bool[maximumOrderCount];
-		int temp = -1;
+		int randomIndex = -1;
 
 		for (int i = 0; i < maximumOrderCount; i++) {
 			orderObjectDefaultPosition[i] = orderObject[i].transform.position;
 		}
 
 		for (int i = 0; i < maximumOrderCount; ) {
-			temp = UnityEngine.Random.Range(0, maximumOrderCount);
+			randomIndex = UnityEngine.Random.Range(0, maximumOrderCount);
 
-			if(orderObjectDefaultPositionTurn[temp] == false) {
-				orderObject[i].transform.position = orderObjectDefaultPosition[temp];
-				orderObjectDefaultPositionTurn[temp] = true;
+			if(orderObjectDefaultPositionTurn[randomIndex] == false) {
+				orderObject[i].transform.position = orderObjectDefaultPosition[randomIndex];
+				orderObjectDefaultPositionTurn[randomIndex] = true;
 				i++;
 			}
 		}
@@ -857,8 +857,8 @@ public class Room : MonoBehaviour
 		float scaleNum = 0.8f;
 		while(scaleNum < 1.0f) {
 			yield return new WaitForSeconds (0.2f);
-			if(randCrapNum > 0)
-				orderObject [randCrapNum-1].gameObject.transform.localScale = new Vector3 (scaleNum, scaleNum, scaleNum);
+			if(crapCount > 0)
+				orderObject [crapCount-1].gameObject.transform.localScale = new Vector3 (scaleNum, scaleNum, scaleNum);
 			scaleNum += 0.05f;
 		}
 	}

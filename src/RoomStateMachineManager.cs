@@ -24,7 +24,7 @@ public class RoomStateMachineManager : MonoBehaviour
 		{
 			// The class name joins the owner's type name, the index name and "State". An owner of
 			// type Room at index Idle gives "RoomIdleState".
-			Util.CreateInstanceToString(ref instance, string.Format(typeName + "{0}State", i.ToString()));
+			Util.CreateInstanceFromString(ref instance, string.Format(typeName + "{0}State", i.ToString()));
 			instance.Init(i, owner);
 			this.m_states[(int)i] = instance;
 		}

@@ -34,8 +34,8 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IS
 		if (m_keys != null && m_values != null && m_keys.Length == m_values.Length)
 		{
 			this.Clear();
-			int num = m_keys.Length;
-			for (int i = 0; i < num; i++)
+			int count = m_keys.Length;
+			for (int i = 0; i < count; i++)
 			{
 				this[m_keys[i]] = m_values[i];
 			}
@@ -50,12 +50,12 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>, IS
 		int count = this.Count;
 		m_keys = new TKey[count];
 		m_values = new TValue[count];
-		int num = 0;
+		int index = 0;
 		foreach (KeyValuePair<TKey, TValue> kvp in this)
 		{
-			m_keys[num] = kvp.Key;
-			m_values[num] = kvp.Value;
-			num++;
+			m_keys[index] = kvp.Key;
+			m_values[index] = kvp.Value;
+			index++;
 		}
 	}
 }

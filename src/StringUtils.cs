@@ -28,21 +28,21 @@ public class StringUtils
 		return ToTimeString(timespan.TotalSeconds);
 	}
 
-	public static string ToTimeString(double timespan)
+	public static string ToTimeString(double seconds)
 	{	
-		return ToTimeString(Convert.ToInt64(timespan));
+		return ToTimeString(Convert.ToInt64(seconds));
 	}
 
-    public static string ToTimeString(int timespan)
+    public static string ToTimeString(int seconds)
 	{	
-		return ToTimeString(Convert.ToInt64(timespan));
+		return ToTimeString(Convert.ToInt64(seconds));
 	}
 
-	public static string ToTimeString(long timespan)
+	public static string ToTimeString(long seconds)
 	{	
-        long hour = timespan / 3600;
-        long min = (timespan % 3600) / 60;
-        long sec = (timespan % 3600) % 60;
+        long hour = seconds / 3600;
+        long min = (seconds % 3600) / 60;
+        long sec = (seconds % 3600) % 60;
         
         return string.Format("{0:00}:{1:00}:{2:00}", hour, min, sec);
 	}

@@ -21,7 +21,7 @@ public static class TextureManager
         else if (items.Length == 2)
         {
             Sprite[] sprites = Resources.LoadAll<Sprite>(items[0]);
-            AtlasOfSprite = sprites.Where((Sprite sprite2) => sprite2.name == items[1]).FirstOrDefault();
+            AtlasOfSprite = sprites.Where((Sprite sprite) => sprite.name == items[1]).FirstOrDefault();
         }
 
         return AtlasOfSprite;

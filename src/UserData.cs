@@ -592,10 +592,10 @@ public class UserData
         // 불러오기.
         {
             // 알바생 정보 불러오기.
-            string[] datas = GenericSingleton<DataController>.instance.GetPartTimerDataKeys();
-            if (datas != null)
+            string[] keys = GenericSingleton<DataController>.instance.GetPartTimerDataKeys();
+            if (keys != null)
             {
-                foreach (string key in datas)
+                foreach (string key in keys)
                 {
                     PartTimerData tempPartTimer = GenericSingleton<DataController>.instance.LoadPartTimerData(key);
                     partTimers.Add(tempPartTimer.key, tempPartTimer);

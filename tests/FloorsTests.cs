@@ -15,20 +15,20 @@ public class FloorsTests
     public void FloorOneIsBoughtWithStartingSilverAndPowerAndEarnsAtItsFrequency()
     {
         Boot.Start();
-        Assert.Equal("10", Text(R(1) + "Cover/BuyButton/Coin"));
-        Assert.Equal("-10", Text(R(1) + "Cover/BuyButton/Power"));
-        Click(R(1) + "Cover/BuyButton", 0.01f);
+        Assert.Equal("10", Text(RoomFrame(1) + "Cover/BuyButton/Coin"));
+        Assert.Equal("-10", Text(RoomFrame(1) + "Cover/BuyButton/Power"));
+        Click(RoomFrame(1) + "Cover/BuyButton", 0.01f);
         Assert.Equal("90", Boot.User.totalSilver.ToString());
         Assert.Equal("0", Text(Power));
         Assert.True(Room(1).IsCurrState(RoomStateIndex.Normal));
-        Assert.True(Find(R(1) + "Open").activeSelf);
-        Assert.Equal("1", Text(R(1) + "Open/Floor_Info/LevelText"));
-        Assert.Equal("20은화 / 2초", Text(R(1) + "Open/Income/CoinMakingTime"));
+        Assert.True(Find(RoomFrame(1) + "Open").activeSelf);
+        Assert.Equal("1", Text(RoomFrame(1) + "Open/Floor_Info/LevelText"));
+        Assert.Equal("20은화 / 2초", Text(RoomFrame(1) + "Open/Income/CoinMakingTime"));
         UnityHost.Advance(2.1f); // 2초마다 20 은화
         Assert.Equal("110", Text("Canvas_GameMain/C_TopUIBar/Silver/Text"));
 
         // 2층: 은화는 있지만 여유 전력 0 < 20
-        Click(R(2) + "Cover/BuyButton");
+        Click(RoomFrame(2) + "Cover/BuyButton");
         Assert.Equal(0, Data(2).level);
         Assert.Equal("110", Boot.User.totalSilver.ToString());
     }
@@ -42,17 +42,17 @@ public class FloorsTests
         Boot.User.UpdateTotalFreePower();
         Click(Bulk);
         Assert.Equal("X 10", Text(Bulk + "/Icon"));
-        Assert.Equal("-100", Text(R(1) + "Cover/BuyButton/Power")); // 10층분 전력
-        Click(R(1) + "Cover/BuyButton", 0.01f);
+        Assert.Equal("-100", Text(RoomFrame(1) + "Cover/BuyButton/Power")); // 10층분 전력
+        Click(RoomFrame(1) + "Cover/BuyButton", 0.01f);
         Assert.Equal(10, Data(1).level);
         Click(Bulk);
         Assert.Equal("X 50", Text(Bulk + "/Icon"));
-        Assert.Equal("-3.50A", Text(R(1) + "Open/UpgradeButton/Power"));
-        Click(R(1) + "Open/UpgradeButton");
+        Assert.Equal("-3.50A", Text(RoomFrame(1) + "Open/UpgradeButton/Power"));
+        Click(RoomFrame(1) + "Open/UpgradeButton");
         Assert.Equal(60, Data(1).level);
         Click(Bulk);
         Assert.Equal("X 1", Text(Bulk + "/Icon"));
-        Click(R(1) + "Open/UpgradeButton");
+        Click(RoomFrame(1) + "Open/UpgradeButton");
         Assert.Equal(61, Data(1).level);
     }
 
@@ -61,7 +61,7 @@ public class FloorsTests
     {
         Boot.Start();
         Random.InitState(7);
-        Click(R(1) + "Cover/BuyButton");
+        Click(RoomFrame(1) + "Cover/BuyButton");
         RoomData data = Data(1);
         for (int i = 0; i < 120 && data.currentOrderCount < 10; i++)
         {
@@ -69,11 +69,11 @@ public class FloorsTests
         }
         Assert.Equal(10, data.currentOrderCount);
         Assert.True(Room(1).IsCurrState(RoomStateIndex.Complain));
-        Assert.Equal(10f, Find(R(1) + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
-        Assert.Equal(10, Enumerable.Range(1, 10).Count(i => Find(R(1).Replace("frame", "Inside_State/Crap_Image_" + i)).activeSelf));
+        Assert.Equal(10f, Find(RoomFrame(1) + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
+        Assert.Equal(10, Enumerable.Range(1, 10).Count(i => Find(RoomFrame(1).Replace("frame", "Inside_State/Crap_Image_" + i)).activeSelf));
 
         string before = Wallet();
-        Click(R(1) + "Open/Order_Btn");
+        Click(RoomFrame(1) + "Open/Order_Btn");
         Assert.Equal(9, data.currentOrderCount);
         Assert.NotEqual(before, Wallet());
         Assert.True(Room(1).IsCurrState(RoomStateIndex.Normal));
@@ -83,7 +83,7 @@ public class FloorsTests
     public void OrderRewardsFollowTheConstantWeights()
     {
         Boot.Start();
-        Click(R(1) + "Cover/BuyButton", 0.01f);
+        Click(RoomFrame(1) + "Cover/BuyButton", 0.01f);
         Random.InitState(1);
         RoomData data = Data(1);
         BigInteger idea = Boot.User.totalIdea, gold = Boot.User.totalGold;
@@ -109,17 +109,17 @@ public class FloorsTests
         }
         Boot.User.UpdateTotalFreePower();
         UnityHost.Step();
-        Click(R(1) + "Open/UpgradeButton"); // 10: 1등급 별 2개
-        Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => Find(R(1) + "Open/Floor_Info/Stars/Star_" + i).activeSelf));
+        Click(RoomFrame(1) + "Open/UpgradeButton"); // 10: 1등급 별 2개
+        Assert.Equal(new[] { true, true, false }, Enumerable.Range(1, 3).Select(i => Find(RoomFrame(1) + "Open/Floor_Info/Stars/Star_" + i).activeSelf));
         Click(Bulk);
-        Click(R(1) + "Open/UpgradeButton"); // 20: 2등급 별 1개
+        Click(RoomFrame(1) + "Open/UpgradeButton"); // 20: 2등급 별 1개
         RoomData data = Data(1);
         Assert.Equal(2, data.grade);
-        Assert.Equal("FloorPanel_2", Find(R(1) + "Open/Floor_Info/GradeImage").GetComponent<Image>().sprite.name);
-        Assert.Equal((Color)new Color32(200, 210, 220, 255), Find(R(1) + "Open/Floor_Info/FloorText").GetComponent<Text>().color);
+        Assert.Equal("FloorPanel_2", Find(RoomFrame(1) + "Open/Floor_Info/GradeImage").GetComponent<Image>().sprite.name);
+        Assert.Equal((Color)new Color32(200, 210, 220, 255), Find(RoomFrame(1) + "Open/Floor_Info/FloorText").GetComponent<Text>().color);
         Assert.Equal(2, data.silverIncomeMultiply);
         Assert.Equal(2, Data(6).silverIncomeMultiply);
-        Assert.Equal("Roomside_Silver", Find(R(6).TrimEnd('/')).GetComponent<Image>().sprite.name);
+        Assert.Equal("Roomside_Silver", Find(RoomFrame(6).TrimEnd('/')).GetComponent<Image>().sprite.name);
         Assert.Equal(1, Data(7).silverIncomeMultiply);
     }
 
@@ -128,17 +128,17 @@ public class FloorsTests
     {
         Boot.Start();
         Underground();
-        Click(P(1) + "Cover/BuyButton", 0.01f); // 은화 50, +10 전력
+        Click(PlantFrame(1) + "Cover/BuyButton", 0.01f); // 은화 50, +10 전력
         Assert.Equal("+20", Text(Power));
-        Assert.Equal("+10전력", Text(P(1) + "Open/PowerText"));
-        Click(P(1) + "Open/UpgradeButton"); // 57 은화 없음
+        Assert.Equal("+10전력", Text(PlantFrame(1) + "Open/PowerText"));
+        Click(PlantFrame(1) + "Open/UpgradeButton"); // 57 은화 없음
         Assert.Equal(1, Boot.User.GetPlantData(1).level);
         Boot.User.AddTotalSilver(100);
-        Click(P(1) + "Open/UpgradeButton");
+        Click(PlantFrame(1) + "Open/UpgradeButton");
         Assert.Equal("+30", Text(Power));
         Underground();
-        Click(R(1) + "Cover/BuyButton", 0.01f);
-        Click(R(1) + "Open/UpgradeButton");
+        Click(RoomFrame(1) + "Cover/BuyButton", 0.01f);
+        Click(RoomFrame(1) + "Open/UpgradeButton");
         Assert.Equal(2, Data(1).level);
         Assert.Equal("+10", Text(Power));
     }
@@ -206,24 +206,24 @@ public class FloorsTests
     public void UpgradeButtonsSwitchOffWhatCannotBeBought()
     {
         Boot.Start();
-        Assert.True(Buy(R(1)).enabled);
-        Assert.False(Buy(R(2)).enabled); // 1층 다음에만
-        Click(R(1) + "Cover/BuyButton", 0.01f);
-        Assert.False(Buy(R(2)).enabled); // 전력 0 < 20
-        Assert.Equal((Color)new Color32(255, 0, 0, 255), Find(R(2) + "Cover/BuyButton/Power").GetComponent<Text>().color);
+        Assert.True(Buy(RoomFrame(1)).enabled);
+        Assert.False(Buy(RoomFrame(2)).enabled); // 1층 다음에만
+        Click(RoomFrame(1) + "Cover/BuyButton", 0.01f);
+        Assert.False(Buy(RoomFrame(2)).enabled); // 전력 0 < 20
+        Assert.Equal((Color)new Color32(255, 0, 0, 255), Find(RoomFrame(2) + "Cover/BuyButton/Power").GetComponent<Text>().color);
         Boot.User.AddTotalSilver(1000);
         Boot.User.GetPlantData(1).Upgrade(10);
         Boot.User.UpdateTotalFreePower();
         UnityHost.Step();
-        Assert.True(Buy(R(2)).enabled);
-        Assert.False(Buy(R(3)).enabled); // 2층 다음에만
-        Click(R(3) + "Cover/BuyButton");
+        Assert.True(Buy(RoomFrame(2)).enabled);
+        Assert.False(Buy(RoomFrame(3)).enabled); // 2층 다음에만
+        Click(RoomFrame(3) + "Cover/BuyButton");
         Assert.Equal(0, Data(3).level);
 
         Underground();
-        Assert.True(Buy(P(2)).enabled);
-        Assert.False(Buy(P(3)).enabled); // 1800 은화 없음
-        Click(P(2) + "Cover/BuyButton", 0.01f);
+        Assert.True(Buy(PlantFrame(2)).enabled);
+        Assert.False(Buy(PlantFrame(3)).enabled); // 1800 은화 없음
+        Click(PlantFrame(2) + "Cover/BuyButton", 0.01f);
         Assert.True(Plant(2).IsCurrState(PlantStateIndex.Normal));
     }
 
@@ -233,9 +233,9 @@ public class FloorsTests
         string device = Boot.NewDevice();
         Boot.Start(device);
         Underground();
-        Click(P(1) + "Cover/BuyButton");
+        Click(PlantFrame(1) + "Cover/BuyButton");
         Underground();
-        Click(R(1) + "Cover/BuyButton");
+        Click(RoomFrame(1) + "Cover/BuyButton");
         Random.InitState(3);
         UnityHost.Advance(30f);
         Boot.Do("key Escape"); // 저장하고 종료
@@ -250,7 +250,7 @@ public class FloorsTests
         Assert.Equal(1, Data(1).level);
         Assert.Equal(orders, Data(1).currentOrderCount);
         Assert.Equal(1, Boot.User.GetPlantData(1).level);
-        Assert.Equal(orders, Find(R(1) + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
+        Assert.Equal(orders, Find(RoomFrame(1) + "Open/Order_Btn/OrderSlider").GetComponent<Slider>().value);
     }
 
     private static bool Shown(string floorPanel)
@@ -263,12 +263,12 @@ public class FloorsTests
         Click(Panel + "ScrollButtLayout/DownFloorOnButt", 1f);
     }
 
-    private static string R(int floor)
+    private static string RoomFrame(int floor)
     {
         return Panel + "Floor_1/Scroll/Panel/Room_" + floor + "/frame/";
     }
 
-    private static string P(int floor)
+    private static string PlantFrame(int floor)
     {
         return Panel + "UnderFloor_1/Scroll/Panel/Plant_B" + floor + "/frame/";
     }

@@ -219,7 +219,7 @@ public class ReportTests
 
     private static string Number(BigInteger value)
     {
-        GameSetting s = GenericSingleton<GameSetting>.instance;
-        return value.ToString(s.symbolOfNumbers, s.radixCount, s.displaySymbolCount, s.fractionalPartCount);
+        GameSetting setting = GenericSingleton<GameSetting>.instance;
+        return value.ToString(setting.symbolOfNumbers, setting.radixCount, setting.displaySymbolCount, setting.fractionalPartCount);
     }
 }

@@ -124,7 +124,7 @@ namespace Google.Impl
 
 public static class Util
 {
-	public static void CreateInstanceToString<T>(ref T instance, string className)
+	public static void CreateInstanceFromString<T>(ref T instance, string className)
 	{
 		System.Reflection.Assembly asm = typeof(T).Assembly; //Assembly-CSharp 어셈블리
 		// The name is matched case-sensitively against types in T's assembly, and the

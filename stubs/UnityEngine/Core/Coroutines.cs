@@ -127,25 +127,25 @@ namespace UnityEngine
                     }
                     continue;
                 }
-                object y = top.Current;
+                object yielded = top.Current;
                 if (++steps > 100000)
                 {
                     Debug.LogError("A coroutine of " + c.owner.name + " keeps going without waiting; it waits for the next frame.");
                     c.wait = NextFrame;
                     return;
                 }
-                if (y is WaitForSeconds w)
+                if (yielded is WaitForSeconds w)
                 {
                     c.wait = Seconds;
                     c.resumeTime = Time.timeValue + w.seconds;
                     return;
                 }
-                if (y is WaitForEndOfFrame)
+                if (yielded is WaitForEndOfFrame)
                 {
                     c.wait = EndOfFrame;
                     return;
                 }
-                if (y is Coroutine child)
+                if (yielded is Coroutine child)
                 {
                     if (child.done)
                     {
@@ -156,7 +156,7 @@ namespace UnityEngine
                     child.waiters.Add(c);
                     return;
                 }
-                if (y is IEnumerator nested)
+                if (yielded is IEnumerator nested)
                 {
                     c.stack.Push(nested);
                     continue;
