@@ -32,11 +32,11 @@ public class Option : MonoBehaviour
     Button reviewButton;
     #endregion
 
-    #region creditButton
+    #region qualityButton
     [SerializeField]
-    Button creditButton;
+    Button qualityButton;
     [SerializeField]
-    Text creditText;
+    Text qualityText;
     #endregion
 
     #region returnButton
@@ -92,8 +92,8 @@ public class Option : MonoBehaviour
         );
         #endregion
 
-        #region creditButton
-        creditButton.onClick.AddListener(
+        #region qualityButton
+        qualityButton.onClick.AddListener(
             () =>
             {
                 GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick);
@@ -101,15 +101,15 @@ public class Option : MonoBehaviour
                 {
                     case GameSetting.Quality.High:
                         GenericSingleton<GameSetting>.instance.quality = GameSetting.Quality.Medium;
-                        creditText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Medium");
+                        qualityText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Medium");
                         break;
                     case GameSetting.Quality.Medium:
                         GenericSingleton<GameSetting>.instance.quality = GameSetting.Quality.Low;
-                        creditText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Low");
+                        qualityText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Low");
                         break;
                     case GameSetting.Quality.Low:
                         GenericSingleton<GameSetting>.instance.quality = GameSetting.Quality.High;
-                        creditText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_High");
+                        qualityText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_High");
                         break;
                 }
 
@@ -144,13 +144,13 @@ public class Option : MonoBehaviour
             switch ((GameSetting.Quality)System.Enum.Parse(typeof(GameSetting.Quality), CloudPlayerPrefs.GetString("play", "option_Quality", GameSetting.Quality.High.ToString())))
             {
                 case GameSetting.Quality.High:
-                    creditText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_High");
+                    qualityText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_High");
                     break;
                 case GameSetting.Quality.Medium:
-                    creditText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Medium");
+                    qualityText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Medium");
                     break;
                 case GameSetting.Quality.Low:
-                    creditText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Low");
+                    qualityText.text = GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Option_Quality_Low");
                     break;
             }
         }

@@ -366,8 +366,8 @@ public static class GameScene
         SceneKit.Set(option, "effectOnImage", Sp("AtlasIMG/Other_Atlas|Sound_On"));
         SceneKit.Set(option, "effectOffImage", Sp("AtlasIMG/Other_Atlas|Sound_Off"));
         SceneKit.Set(option, "reviewButton", Btn("ReviewButton", root, null, "@local:Option_Review"));
-        SceneKit.Set(option, "creditButton", quality);
-        SceneKit.Set(option, "creditText", quality.transform.Find("Text").GetComponent<Text>());
+        SceneKit.Set(option, "qualityButton", quality);
+        SceneKit.Set(option, "qualityText", quality.transform.Find("Text").GetComponent<Text>());
         SceneKit.Set(option, "returnButton", Btn("ReturnButton", root, null, "@local:Common_Close"));
         Btn("LanguageKorean_Btn", root, null, "");
         Btn("LanguageEnglish_Btn", root, null, "");
