@@ -82,7 +82,7 @@ public class AchievementsItem : MonoBehaviour
         int addLevel = 1;
         int nextLevel = GenericSingleton<GameManager>.instance.userData.achievements.GetLevel(category) + addLevel;
         int rewardGold = GenericSingleton<GameManager>.instance.userData.achievements.units[category][nextLevel].reward_;
-        GenericSingleton<GameManager>.instance.userData.AddTotalGold((BigInteger)rewardGold);
+        GenericSingleton<GameManager>.instance.userData.AddTotalGold(rewardGold);
         GenericSingleton<GameManager>.instance.userData.achievements.SetLevel(category, nextLevel);
         GenericSingleton<CloudPlayerPrefs>.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.AutoSave, null, delegate(bool success) {
             if(Application.isEditor) {
@@ -100,15 +100,15 @@ public class AchievementsItem : MonoBehaviour
     BigInteger getCurrentValue()
     {
         switch(category) {
-			case 1: return (BigInteger)GenericSingleton<GameManager>.instance.userData.totalSolvedOrder;
-			case 2: return (BigInteger)GenericSingleton<GameManager>.instance.userData.totalHiredPartTimerCount;
-			case 3: return (BigInteger)GenericSingleton<GameManager>.instance.userData.totalExpansionCount;
-			case 4: return (BigInteger)GenericSingleton<GameManager>.instance.userData.maximumBuyRoomFloor;
-			case 5: return (BigInteger)GenericSingleton<GameManager>.instance.userData.totalUpgradeRoomGradeCount;
-			case 6: return (BigInteger)GenericSingleton<GameManager>.instance.userData.cumulativeAttendanceCount;
-			case 7: return (BigInteger)GenericSingleton<GameManager>.instance.userData.totalFiredPartTimerCount;
+			case 1: return GenericSingleton<GameManager>.instance.userData.totalSolvedOrder;
+			case 2: return GenericSingleton<GameManager>.instance.userData.totalHiredPartTimerCount;
+			case 3: return GenericSingleton<GameManager>.instance.userData.totalExpansionCount;
+			case 4: return GenericSingleton<GameManager>.instance.userData.maximumBuyRoomFloor;
+			case 5: return GenericSingleton<GameManager>.instance.userData.totalUpgradeRoomGradeCount;
+			case 6: return GenericSingleton<GameManager>.instance.userData.cumulativeAttendanceCount;
+			case 7: return GenericSingleton<GameManager>.instance.userData.totalFiredPartTimerCount;
 			case 8: return GenericSingleton<GameManager>.instance.userData.totalSilver;
-			case 9: return (BigInteger)GenericSingleton<GameManager>.instance.userData.totalWatchingAdCount;
+			case 9: return GenericSingleton<GameManager>.instance.userData.totalWatchingAdCount;
 			default: return BigInteger.Zero;
 		}
     }

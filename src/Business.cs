@@ -208,9 +208,9 @@ public class Business : MonoBehaviour
 
         string expansionIdeaDesc = string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Reopen_Idea"), expansionIdea.ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount));
         if(GenericSingleton<GameManager>.instance.userData.totalKnowhow < BigInteger.Parse("900")) {
-            float addReopenIdeaBonusRate = (float)((BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / (BigDecimal)10);
+            float addReopenIdeaBonusRate = (float)((BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / 10);
             expansionIdeaDesc += "+";
-            expansionIdeaDesc += string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Reopen_Idea_Buff"), ((BigInteger)((BigDecimal)expansionIdea * (BigDecimal)addReopenIdeaBonusRate / (BigDecimal)10)).ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount), addReopenIdeaBonusRate.ToString("##.0"));
+            expansionIdeaDesc += string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Reopen_Idea_Buff"), ((BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / 10)).ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount), addReopenIdeaBonusRate.ToString("##.0"));
         }
         reopenIdea.text             = expansionIdeaDesc;
         silverIncomeBonusRate.text  = string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Knowhow_Description"), 0.1f);
@@ -235,7 +235,7 @@ public class Business : MonoBehaviour
         knowhow = BigInteger.Zero;
         idea    = BigInteger.Zero;
 
-        BigDecimal sumKnowhow = (BigDecimal)0.0f;
+        BigDecimal sumKnowhow = 0.0f;
         foreach(Room room in GenericSingleton<GameManager>.instance.rooms) {
             if(room.GetRoomData().level == 0) continue;
 
@@ -248,7 +248,7 @@ public class Business : MonoBehaviour
             sumKnowhow += (BigDecimal)((baseKnowhow) * (expSkillRate * 0.01f));
         }
         knowhow = (BigInteger)sumKnowhow;
-        idea = knowhow / (BigInteger)10; 
+        idea = knowhow / 10; 
     }
 
     void GetRewardGold()
@@ -263,7 +263,7 @@ public class Business : MonoBehaviour
             }
         }
 
-        GenericSingleton<GameManager>.instance.userData.AddTotalGold((BigInteger)sumGold);
+        GenericSingleton<GameManager>.instance.userData.AddTotalGold(sumGold);
         GenericSingleton<GameManager>.instance.userData.SetPopularityRewardSilverBonusPerSecond(sumBonus);
     
         foreach(var room in GenericSingleton<GameManager>.instance.rooms) {
@@ -280,11 +280,11 @@ public class Business : MonoBehaviour
         GetExpansionKnowhow(out expansionKnowhow, out expansionIdea);
 
         if(GenericSingleton<GameManager>.instance.userData.totalKnowhow < BigInteger.Parse("900")) {
-            BigDecimal addReopenIdeaBonusRate = (BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / (BigDecimal)10;
-            BigInteger addedExpansionIdea = (BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / (BigDecimal)10);
+            BigDecimal addReopenIdeaBonusRate = (BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / 10;
+            BigInteger addedExpansionIdea = (BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / 10);
             GenericSingleton<GameManager>.instance.userData.AddTotalIdea(expansionIdea + addedExpansionIdea);
         } else {
-            GenericSingleton<GameManager>.instance.userData.AddTotalIdea((BigInteger)expansionIdea);
+            GenericSingleton<GameManager>.instance.userData.AddTotalIdea(expansionIdea);
         }
         GenericSingleton<GameManager>.instance.userData.AddTotalKnowhow(expansionKnowhow);
 

@@ -135,13 +135,13 @@ public class PartTimerDetail : MonoBehaviour
         BigInteger maximumLevelExperieince = 0;
         BigInteger levelNeedExperience = 0;
 
-        nowLevelExperience = (BigInteger)pt.experience;
+        nowLevelExperience = pt.experience;
         levelStartExperience = (BigInteger)pt.levelConcept.maximumExperience_ - (BigInteger)pt.levelConcept.needExperience_;
         maximumLevelExperieince = (BigInteger)(pt.levelConcept.maximumExperience_);
-        levelNeedExperience = (BigInteger)pt.levelConcept.needExperience_;
+        levelNeedExperience = pt.levelConcept.needExperience_;
 
         // EXP Bar Set
-        expSlider.value = BigInteger.ToInt64((nowLevelExperience - levelStartExperience) * (BigInteger)10000 / (BigInteger)(levelNeedExperience)) / 100f;
+        expSlider.value = BigInteger.ToInt64((nowLevelExperience - levelStartExperience) * 10000 / levelNeedExperience) / 100f;
 
         image_.sprite = TextureManager.loadAtlasOfSprite("MainUI/"+pt.concept.image_);
 

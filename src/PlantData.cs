@@ -53,7 +53,7 @@ public class PlantData
         accumulateStar = 0;
         generationPowerBonusRate = 100f;
 
-        generationPower = (BigInteger)0;
+        generationPower = 0;
         upgradeSilverCost = (BigInteger)((BigDecimal)plantConceptData.startUpgradeSilverCost_ * (BigDecimal)Math.Pow((float)GenericSingleton<ConstantValueManager>.instance["발전실 강화 비용 수식 상수"], 0));
         upgradeSilverCostx10 = (BigInteger)((BigDecimal)plantConceptData.startUpgradeSilverCost_ * (BigDecimal)(Math.Pow((float)GenericSingleton<ConstantValueManager>.instance["10배 적용 발전실 강화 비용 수식 상수"], 9) * 5.7715839197323));
         upgradeSilverCostx50 = (BigInteger)((BigDecimal)plantConceptData.startUpgradeSilverCost_ * (BigDecimal)(Math.Pow((float)GenericSingleton<ConstantValueManager>.instance["50배 적용 발전실 강화 비용 수식 상수"], 49) * 7.65959186));

@@ -101,7 +101,7 @@ public class RoomNormalState : RoomStateMachine
 			if (room.gameObject.activeInHierarchy == true)
 			{
 				// 코인 애니매이션.
-				GameObject goCoinAnimation = GameObject.Instantiate(room.coinAnimation) as GameObject;
+				GameObject goCoinAnimation = GameObject.Instantiate(room.coinAnimation);
 				Transform parent = room.gameObject.transform.Find("Inside_State/PartTimer_Sit");
 				goCoinAnimation.transform.SetParent(parent);
 				goCoinAnimation.transform.position = parent.position;

@@ -148,8 +148,8 @@ public class RoomUpgradeButton : MonoBehaviour
         if (this.isSilverOff != this.preIsSilverOff)
         {
             this.silver.GetComponent<Text>().color = (this.isSilverOff == false) ? 
-                                                    new Color32((byte)(255), (byte)(255), (byte)(255), (byte)(255)) :
-                                                    new Color32((byte)(255), (byte)(0), (byte)(0), (byte)(255));
+                                                    new Color32(255, 255, 255, 255) :
+                                                    new Color32(255, 0, 0, 255);
 
             this.preIsSilverOff = this.isSilverOff;            
         }
@@ -160,8 +160,8 @@ public class RoomUpgradeButton : MonoBehaviour
         if (this.isPowerOff != this.preIsPowerOff)
         {
             this.power.GetComponent<Text>().color = (this.isPowerOff == false) ? 
-                                                    new Color32((byte)(255), (byte)(255), (byte)(255), (byte)(255)) :
-                                                    new Color32((byte)(255), (byte)(0), (byte)(0), (byte)(255));
+                                                    new Color32(255, 255, 255, 255) :
+                                                    new Color32(255, 0, 0, 255);
 
             this.preIsPowerOff = this.isPowerOff;
         }

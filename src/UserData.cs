@@ -887,7 +887,7 @@ public class UserData
         {
             foreach (Text freePowerText in GenericSingleton<GameManager>.instance.freePowerTexts)
             {
-                if (totalFreePower > (BigInteger)0)
+                if (totalFreePower > 0)
                 {
                     freePowerText.text =
                         "+" + totalFreePower.ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers,

@@ -58,7 +58,7 @@ public class ReportTests
     public void AllReachedLevelsArePaidTogetherAndTheLastLevelShowsMax()
     {
         Boot.Start();
-        Boot.User.AddTotalKnowhow((BigInteger)48); // PopularityConcept: level 25 needs 48
+        Boot.User.AddTotalKnowhow(48); // PopularityConcept: level 25 needs 48
         OpenReport();
         Assert.Equal("LV25", Label("CurrentPopularity/Step"));
         Assert.Equal("225", Label("CurrentPopularity/RewardButton/Value")); // 20 x 5 + 5 x 25
@@ -78,7 +78,7 @@ public class ReportTests
         Assert.False(GameObject.Find(Report + "Reopen/ReopenButton").GetComponent<Button>().interactable);
         Assert.Equal("1층 구매 후 가능", Label("Reopen/ReopenConditionDescription"));
 
-        Boot.User.AddTotalKnowhow((BigInteger)8); // level 5 reached
+        Boot.User.AddTotalKnowhow(8); // level 5 reached
         Boot.Do("click " + Report + "CloseButton");
         BuyRoomsAndPlants();
         OpenReport();
@@ -162,7 +162,7 @@ public class ReportTests
     public void From900KnowhowReopenGivesNoIdeaBonus()
     {
         Boot.Start();
-        Boot.User.AddTotalKnowhow((BigInteger)1000);
+        Boot.User.AddTotalKnowhow(1000);
         BuyRoomsAndPlants();
         OpenReport();
         Assert.Equal("+ 60", Label("Reopen/ReopenKnowhow"));
