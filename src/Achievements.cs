@@ -59,8 +59,7 @@ public class Achievements : MonoBehaviour
 
             // 갱신
             displayedLevels[category] = data.GetLevel(category);
-            var nextLevel = displayedLevels[category];
-            pair.item.setData( category, nextLevel );
+            pair.item.setData( category, displayedLevels[category] );
         }
     }
 }

@@ -11,9 +11,8 @@ public class DataController : GenericSingleton<DataController>
     {
         if(CloudPlayerPrefs.HasKey("play", partTimerDataKeysKey))
         {
-            string[] keys = null;
             string keysString = CloudPlayerPrefs.GetString("play", partTimerDataKeysKey, string.Empty);
-            keys = keysString.Split(new char[] { ',' });
+            string[] keys = keysString.Split(new char[] { ',' });
             bool isNotContains = true;
             foreach (string saveKey in keys)
             {
@@ -43,10 +42,9 @@ public class DataController : GenericSingleton<DataController>
     {
         if (CloudPlayerPrefs.HasKey("play", partTimerDataKeysKey))
         {
-            string[] keys = null;
             List<string> resultKeys = new List<string>();
             string keysString = CloudPlayerPrefs.GetString("play", partTimerDataKeysKey, string.Empty);
-            keys = keysString.Split(new char[] { ',' });
+            string[] keys = keysString.Split(new char[] { ',' });
             bool isRemoved = false;
             foreach (string saveKey in keys)
             {

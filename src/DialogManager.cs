@@ -435,8 +435,6 @@ public class DialogManager : GenericSingleton<DialogManager>
             return;
         }
 
-        ActionConceptData action;
-
         var dialog = this.dialogs[id];
         var currentAction = dialog.actions[sequence];
 
@@ -472,26 +470,22 @@ public class DialogManager : GenericSingleton<DialogManager>
 
         lockPanel.enabled = true;
 
-        var back = string.IsNullOrEmpty(currentAction.background) == false;
-        backgroundImage.enabled = back;
+        backgroundImage.enabled = string.IsNullOrEmpty(currentAction.background) == false;
         backgroundImage.sprite = TextureManager.loadAtlasOfSprite(currentAction.background);
 
         switch (currentAction.type)
         {
             case ActionType.IllustrationScript:
                 blindImage.enabled = true;
-                action = currentAction as ActionIllustConceptData;
-                this.displayDialogIllust(action as ActionIllustConceptData, dialog);
+                this.displayDialogIllust(currentAction as ActionIllustConceptData, dialog);
                 break;
             case ActionType.DottedScript:
                 blindImage.enabled = true;
-                action = currentAction as ActionDotConceptData;
-                this.displayDialogDot(action as ActionDotConceptData, dialog);
+                this.displayDialogDot(currentAction as ActionDotConceptData, dialog);
                 break;
             case ActionType.Interaction:
                 blindImage.enabled = false;
-                action = currentAction as ActionInteractionConceptData;
-                this.displayDialogInteraction(action as ActionInteractionConceptData, dialog);
+                this.displayDialogInteraction(currentAction as ActionInteractionConceptData, dialog);
                 break;
         }
     }

@@ -272,8 +272,7 @@ public class FakeLoadingBar : MonoBehaviour
     private IEnumerator Faking()
 	{
 		beginTime = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime;
-        DateTime temp = beginTime.AddSeconds(waitTimeSec);
-        waitTimeTicks = temp.Subtract(beginTime).Ticks;
+        waitTimeTicks = beginTime.AddSeconds(waitTimeSec).Subtract(beginTime).Ticks;
 
         while(true)
 		{

@@ -74,9 +74,7 @@ public class FlowText : MonoBehaviour
 		moveToTextPositionAbsolutely(originPosition);
 
 		Vector2 initSize = text.rectTransform.sizeDelta;
-		float totalSize = 0;
-
-		totalSize = StringUtils.GetSizeOfWord(this.text, combinationKeywordString);
+		float totalSize = StringUtils.GetSizeOfWord(this.text, combinationKeywordString);
 
 		text.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, totalSize);
 

@@ -54,9 +54,7 @@ public class GlobalTimeServerManager : GenericSingleton<GlobalTimeServerManager>
 	{   
         // DateTime.Now.Millisecond처럼 변화하는 시간을 이용하면
         // 항상 다른 객체를 생성하여 다른곳에 접속할수 있게 된다.
-	    System.Random rnd;
-	    DateTime now = DateTime.Now;
-		rnd = new System.Random(now.Millisecond);	
+	    System.Random rnd = new System.Random(DateTime.Now.Millisecond);	
 
 		DateTime Result = DateTime.MinValue;
 		
@@ -80,7 +78,6 @@ public class GlobalTimeServerManager : GenericSingleton<GlobalTimeServerManager>
 
         string TimeServerthis = TimeServer[ServerNr];
         string Nist;
-        DateTime Date;
         try
         {
 

@@ -77,9 +77,7 @@ public class Marketing : MonoBehaviour
 
 		checkMarketingEnable();
 
-		float rateValue;
-
-		rateValue = GenericSingleton<GameManager>.instance.userData.marketingAdsBonusRate;
+		float rateValue = GenericSingleton<GameManager>.instance.userData.marketingAdsBonusRate;
 		if (1.0f < rateValue)
 		{
 			rollingAds.offset = slotStopOffsets[rateValue];

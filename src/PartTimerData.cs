@@ -103,9 +103,7 @@ public class PartTimerData
 
 	public PartTimerData Clone()
 	{
-		PartTimerData clonePartTimerData = new PartTimerData(this);
-
-		return clonePartTimerData;
+		return new PartTimerData(this);
 	}
 
 	public void SetLevel(int level, long experience = 0)

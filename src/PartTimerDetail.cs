@@ -132,12 +132,10 @@ public class PartTimerDetail : MonoBehaviour
 
         BigInteger nowLevelExperience = 0;
         BigInteger levelStartExperience = 0;
-        BigInteger maximumLevelExperieince = 0;
         BigInteger levelNeedExperience = 0;
 
         nowLevelExperience = pt.experience;
         levelStartExperience = (BigInteger)pt.levelConcept.maximumExperience_ - (BigInteger)pt.levelConcept.needExperience_;
-        maximumLevelExperieince = (BigInteger)(pt.levelConcept.maximumExperience_);
         levelNeedExperience = pt.levelConcept.needExperience_;
 
         // EXP Bar Set
@@ -193,9 +191,7 @@ public class PartTimerDetail : MonoBehaviour
         List<PartTimerData> partTimerDataList = new List<PartTimerData>();
         partTimerDataList.Add(pt);
 
-        var temp = partTimerData.ComposeOtherPartTimer(partTimerDataList);
-
-        if (temp == true)
+        if (partTimerData.ComposeOtherPartTimer(partTimerDataList) == true)
         {
             var ptName = "";
             if(GenericSingleton<LocalizationManager>.instance.currentLanguage == SystemLanguage.Korean)

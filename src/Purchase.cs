@@ -129,8 +129,7 @@ public class Purchase : MonoBehaviour
                 continue;
             }
 
-            BigInteger income = roomData.silverIncomePerSeconds;
-            incomePerSecondTotal += income;
+            incomePerSecondTotal += roomData.silverIncomePerSeconds;
         }
 
         using (var enumerator = this.silverObjects.Select((silverObject, index) =>

@@ -810,8 +810,7 @@ public class Room : MonoBehaviour
 
 	private void randomCrapImageSet() {
 		Sprite crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");
-		int rand = 0;
-		rand = UnityEngine.Random.Range (0, 4);
+		int rand = UnityEngine.Random.Range (0, 4);
 		switch(rand) {
 		case 0:
 			crapSprite = new AtlasLoader("AtlasIMG/UpPloor_Crap_Atlas").getAtlas("UpPloor_Crap_A");

@@ -204,14 +204,12 @@ public class RoomData
         int nextGrade = this.gradeConceptDatas.Keys.Max(key=> key);
         int nextStar = this.gradeConceptDatas[nextGrade].stars_.Keys.Max(key=> key);
 
-       var data = this.levelConceptDatas.OrderBy(data_ => { return data_.Key; });
-        
-        foreach (var data_ in data)
+        foreach (var levelData in this.levelConceptDatas.OrderBy(entry => { return entry.Key; }))
         {
-            if (nextLevel <= data_.Key)
+            if (nextLevel <= levelData.Key)
             {
-                nextGrade = data_.Value.Key;
-                nextStar = data_.Value.Value;
+                nextGrade = levelData.Value.Key;
+                nextStar = levelData.Value.Value;
                 break;
             }
         }

@@ -58,8 +58,7 @@ public class RoomNormalState : RoomStateMachine
 	/// </summary>
 	public override void Exit()
 	{
-		Slider slider = this.m_owner.sliderCoinMaking;
-		slider.GetComponentInChildren<Image>().color = this.m_owner.sliderNormalColor;
+		this.m_owner.sliderCoinMaking.GetComponentInChildren<Image>().color = this.m_owner.sliderNormalColor;
 	}
 	
 	// 데이터 갱신.
@@ -112,8 +111,7 @@ public class RoomNormalState : RoomStateMachine
 				animator.SetBool("isGold", false);
 				animator.SetBool("isFame", false);
 				animator.SetBool("isCube", true);
-				string text = roomData.silverIncomePerFrequency.ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount);
-				goCoinAnimation.transform.Find("CoinFx_Ani/CoinFx_Score").GetComponent<Text>().text = text;
+				goCoinAnimation.transform.Find("CoinFx_Ani/CoinFx_Score").GetComponent<Text>().text = roomData.silverIncomePerFrequency.ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount);
 			}
 			
 

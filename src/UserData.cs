@@ -271,8 +271,7 @@ public class UserData
             // 인기 보상.
             fgCSVReader.LoadFromResourceFile("Data/PopularityConcept", Encoding.GetEncoding(949), items =>
             {
-                int number;
-                number = int.Parse(items["No"]);
+                int number = int.Parse(items["No"]);
                 if (!CloudPlayerPrefs.HasKey("play", popularityRewardKey + number.ToString()))
                     CloudPlayerPrefs.SetInt("play", popularityRewardKey + number.ToString(), 2);
             });
@@ -474,8 +473,7 @@ public class UserData
         
         fgCSVReader.LoadFromResourceFile("Data/PopularityConcept", Encoding.GetEncoding(949), items =>
         {
-            int number;
-            number = int.Parse(string.IsNullOrEmpty(items["No"]) ? "0" : items["No"]);
+            int number = int.Parse(string.IsNullOrEmpty(items["No"]) ? "0" : items["No"]);
             popularityReward[number] = CloudPlayerPrefs.GetInt("play", popularityRewardKey + number.ToString(), 0);
         });
         popularityRewardSilverBonusPerSecond = new BigInteger(CloudPlayerPrefs.GetString("play", popularityRewardSilverBonusPerSecondKey, string.Empty));
@@ -947,8 +945,7 @@ public class UserData
     /// <returns>총 초당 수입 은화.</returns>
     public BigInteger GetTotalSilverIncomePerSeconds()
     {
-        BigInteger result = rooms.Values.Aggregate(BigInteger.Zero, (income, room) => income + room.silverIncomePerSeconds);
-        return result;
+        return rooms.Values.Aggregate(BigInteger.Zero, (income, room) => income + room.silverIncomePerSeconds);
     }
     
     /// <summary>

@@ -166,8 +166,7 @@ public static class FloorScene
         Image ptImage = Img("PT_Slot", ptButton.transform);
         Text textFloor = Txt("FloorText", info);
         Image gradeImage = Img("GradeImage", info);
-        Image gradeFill;
-        Slider sliderGrade = Sld("GradeSlider", info, out gradeFill);
+        Slider sliderGrade = Sld("GradeSlider", info, out _);
         Text textLevel = Txt("LevelText", info);
         Image[] stars = StarImages(info);
         Txt("TotalUsingPower", Obj("Total_Bg", open.transform).transform);
@@ -183,8 +182,7 @@ public static class FloorScene
         Text coinTime = Txt("CoinMakingTime", income);
 
         GameObject ptOrder = Obj("PTOrder", open.transform);
-        Image ptFill;
-        Slider ptOrderSlider = Sld("PTOrderSlider", ptOrder.transform, out ptFill);
+        Slider ptOrderSlider = Sld("PTOrderSlider", ptOrder.transform, out _);
         Animator ptOrderAnimator = ptOrder.AddComponent<Animator>();
         ptOrderAnimator.AddState("PT_Order", 0.5f, "isActive", ScriptableObject.CreateInstance<PartTimerOrderTiming>());
 
@@ -255,8 +253,7 @@ public static class FloorScene
         Image open = Img("Open", frame.transform, false);
         Text textFloor = Txt("FloorText", open.transform);
         Image gradeImage = Img("GradeImage", open.transform);
-        Image gradeFill;
-        Slider sliderGrade = Sld("GradeSlider", open.transform, out gradeFill);
+        Slider sliderGrade = Sld("GradeSlider", open.transform, out _);
         Text textLevel = Txt("LevelText", open.transform);
         Image[] stars = StarImages(open.transform);
         Image productionImage;
@@ -406,8 +403,7 @@ public static class FloorScene
         string[] sliderNames = { "DexSlider", "ChaSlider", "LukSlider", "ProSlider", "ExpSlider" };
         for (int i = 0; i < sliders.Length; i++)
         {
-            Image fill;
-            sliders[i] = Sld(sliderNames[i], p, out fill);
+            sliders[i] = Sld(sliderNames[i], p, out _);
         }
 
         PartTimerDetail detail = go.AddComponent<PartTimerDetail>();
