@@ -333,11 +333,11 @@ public class Business : MonoBehaviour
     System.Collections.IEnumerator ReturnToMainMenu(int floor, int level, BigInteger silverIncomePerSeconds, BigInteger knowhow)
     {
 		yield return new WaitForSeconds(3.0f);
-		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", "option_dialog_enabled", "false"));
+		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", DialogManager.optionDialogEnabledKey, "false"));
 		if(optionDialogEnabled) {
 			GenericSingleton<DialogManager>.instance.resetDialogs();
-			CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-            CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+			CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 		}
 		
         GenericSingleton<CloudPlayerPrefs>.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.AutoSave, null, delegate(bool success) {
@@ -361,11 +361,11 @@ public class Business : MonoBehaviour
     System.Collections.IEnumerator ReturnToMainMenuWithCallback(int floor, int level, BigInteger silverIncomePerSeconds, BigInteger knowhow, SimpleCallBack callback)
     {
 		yield return new WaitForSeconds(3.0f);
-		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", "option_dialog_enabled", "false"));
+		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", DialogManager.optionDialogEnabledKey, "false"));
 		if(optionDialogEnabled) {
 			GenericSingleton<DialogManager>.instance.resetDialogs();
-			CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-            CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+			CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 		}
 		
         GenericSingleton<CloudPlayerPrefs>.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.AutoSave, null, delegate(bool success) {

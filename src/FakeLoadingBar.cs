@@ -358,13 +358,13 @@ public class FakeLoadingBar : MonoBehaviour
             {
                 if (GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought() == 0 && GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfPlantsBought() == 0) 
                 {
-                    CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-                    CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 				} 
                 else 
                 {
-                    CloudPlayerPrefs.SetString("play", "dialog_enabled", false.ToString());
-                    CloudPlayerPrefs.SetString("play", "option_dialog_enabled", true.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, false.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, true.ToString());
 				}
 			}
 
@@ -385,8 +385,8 @@ public class FakeLoadingBar : MonoBehaviour
         {
             CloudPlayerPrefs.DeleteAll("play");
             GenericSingleton<GameManager>.instance.userData.InitData(true);
-            CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-            CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 		}
 
         CloudPlayerPrefs.SetString("play", "saved_game_version", Application.version);

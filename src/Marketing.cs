@@ -231,12 +231,12 @@ public class Marketing : MonoBehaviour
 		}
 		
 
-		if (Advertisement.IsReady("rewardedVideo"))
+		if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
 		{
 			ShowOptions options = new ShowOptions();
 			options.resultCallback = HandleShowResult;
 
-			Advertisement.Show("rewardedVideo", options);
+			Advertisement.Show(GameManager.advertisementRewardedVideoId, options);
 		}
 		else
 		{
@@ -318,12 +318,12 @@ public class Marketing : MonoBehaviour
 
 		popupReAds.SetActive(false);
 		
-		if (Advertisement.IsReady("rewardedVideo"))
+		if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
 		{
 			ShowOptions options = new ShowOptions();
 			options.resultCallback = HandleShowResult;
 
-			Advertisement.Show("rewardedVideo", options);
+			Advertisement.Show(GameManager.advertisementRewardedVideoId, options);
 		}
 		else
 		{

@@ -185,10 +185,10 @@ public class Office : MonoBehaviour
         }
 
 
-        if (Advertisement.IsReady("rewardedVideo"))
+        if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
         {
             lockPanel.SetActive(true);
-            Advertisement.Show("rewardedVideo", new ShowOptions { resultCallback = HandleShowResult });
+            Advertisement.Show(GameManager.advertisementRewardedVideoId, new ShowOptions { resultCallback = HandleShowResult });
         }
         else
         {

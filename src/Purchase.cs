@@ -323,7 +323,7 @@ public class Purchase : MonoBehaviour
     {
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick);
 
-        if (Advertisement.IsReady("rewardedVideo"))
+        if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
         {
             this.lockPanel.SetActive(true);
 
@@ -331,7 +331,7 @@ public class Purchase : MonoBehaviour
                 resultCallback = HandleShowResult
             };
 
-            Advertisement.Show("rewardedVideo", options);
+            Advertisement.Show(GameManager.advertisementRewardedVideoId, options);
         }
         else
         {
