@@ -208,17 +208,17 @@ public class Business : MonoBehaviour
 
         string expansionIdeaDesc = string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Reopen_Idea"), expansionIdea.ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount));
         if(GenericSingleton<GameManager>.instance.userData.totalKnowhow < BigInteger.Parse("900")) {
-            float addReopenIdeaBonusRate = (float)((BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / (BigDecimal)10);
+            float addReopenIdeaBonusRate = (float)((BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / 10);
             expansionIdeaDesc += "+";
-            expansionIdeaDesc += string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Reopen_Idea_Buff"), ((BigInteger)((BigDecimal)expansionIdea * (BigDecimal)addReopenIdeaBonusRate / (BigDecimal)10)).ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount), addReopenIdeaBonusRate.ToString("##.0"));
+            expansionIdeaDesc += string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Reopen_Idea_Buff"), ((BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / 10)).ToString(GenericSingleton<GameSetting>.instance.symbolOfNumbers, GenericSingleton<GameSetting>.instance.radixCount, GenericSingleton<GameSetting>.instance.displaySymbolCount, GenericSingleton<GameSetting>.instance.fractionalPartCount), addReopenIdeaBonusRate.ToString("##.0"));
         }
         reopenIdea.text             = expansionIdeaDesc;
         silverIncomeBonusRate.text  = string.Format(GenericSingleton<LocalizationManager>.instance.GetLocalizedValue("Report_Knowhow_Description"), 0.1f);
 
-        IEnumerable<int> levelIndexs = from item in rewardConcept where GenericSingleton<GameManager>.instance.userData.GetPopularityReward(item.Key) == 0 select item.Key;
+        IEnumerable<int> levelIndexes = from item in rewardConcept where GenericSingleton<GameManager>.instance.userData.GetPopularityReward(item.Key) == 0 select item.Key;
         int maxLevel = 0;
-        if(levelIndexs.Count() > 0)
-            maxLevel = levelIndexs.Max();
+        if(levelIndexes.Count() > 0)
+            maxLevel = levelIndexes.Max();
 
         if((maxLevel == 0 && GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought() > 0) || (maxLevel > 0 && maxLevel <= GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought())) {
             reopenButton.interactable = true;
@@ -235,7 +235,7 @@ public class Business : MonoBehaviour
         knowhow = BigInteger.Zero;
         idea    = BigInteger.Zero;
 
-        BigDecimal sumKnoewhow = (BigDecimal)0.0f;
+        BigDecimal sumKnowhow = 0.0f;
         foreach(Room room in GenericSingleton<GameManager>.instance.rooms) {
             if(room.GetRoomData().level == 0) continue;
 
@@ -245,10 +245,10 @@ public class Business : MonoBehaviour
                 if(partTimer.Value.isEmpty) continue;
                 expSkillRate += partTimer.Value.orderExperienceRate;
             }
-            sumKnoewhow += (BigDecimal)((baseKnowhow) * (expSkillRate * 0.01f));
+            sumKnowhow += (BigDecimal)((baseKnowhow) * (expSkillRate * 0.01f));
         }
-        knowhow = (BigInteger)sumKnoewhow;
-        idea = knowhow / (BigInteger)10; 
+        knowhow = (BigInteger)sumKnowhow;
+        idea = knowhow / 10; 
     }
 
     void GetRewardGold()
@@ -263,7 +263,7 @@ public class Business : MonoBehaviour
             }
         }
 
-        GenericSingleton<GameManager>.instance.userData.AddTotalGold((BigInteger)sumGold);
+        GenericSingleton<GameManager>.instance.userData.AddTotalGold(sumGold);
         GenericSingleton<GameManager>.instance.userData.SetPopularityRewardSilverBonusPerSecond(sumBonus);
     
         foreach(var room in GenericSingleton<GameManager>.instance.rooms) {
@@ -280,20 +280,20 @@ public class Business : MonoBehaviour
         GetExpansionKnowhow(out expansionKnowhow, out expansionIdea);
 
         if(GenericSingleton<GameManager>.instance.userData.totalKnowhow < BigInteger.Parse("900")) {
-            BigDecimal addReopenIdeaBonusRate = (BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / (BigDecimal)10;
-            BigInteger addedExpansionIdea = (BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / (BigDecimal)10);
+            BigDecimal addReopenIdeaBonusRate = (BigDecimal)(BigInteger.Parse("900") - GenericSingleton<GameManager>.instance.userData.totalKnowhow) / 10;
+            BigInteger addedExpansionIdea = (BigInteger)((BigDecimal)expansionIdea * addReopenIdeaBonusRate / 10);
             GenericSingleton<GameManager>.instance.userData.AddTotalIdea(expansionIdea + addedExpansionIdea);
         } else {
-            GenericSingleton<GameManager>.instance.userData.AddTotalIdea((BigInteger)expansionIdea);
+            GenericSingleton<GameManager>.instance.userData.AddTotalIdea(expansionIdea);
         }
         GenericSingleton<GameManager>.instance.userData.AddTotalKnowhow(expansionKnowhow);
 
         int maximumFloor = GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought();
         int totalRoomLevel = GenericSingleton<GameManager>.instance.userData.GetRoomData(maximumFloor).level;
-        BigInteger totalsilverIncomePerSeconds = BigInteger.Zero;
+        BigInteger totalSilverIncomePerSeconds = BigInteger.Zero;
         foreach(var room in GenericSingleton<GameManager>.instance.rooms) {
             if(room.GetRoomData() == null || room.GetRoomData().level == 0) continue;
-            totalsilverIncomePerSeconds += room.GetRoomData().silverIncomePerSeconds;
+            totalSilverIncomePerSeconds += room.GetRoomData().silverIncomePerSeconds;
         }
 
         BigInteger accumulateKnowhow = GenericSingleton<GameManager>.instance.userData.totalKnowhow;
@@ -309,7 +309,7 @@ public class Business : MonoBehaviour
 
         reopenStamp.transform.parent.gameObject.SetActive(true);
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectExpansionClick, false);
-        StartCoroutine(ReturnToMainMenuWithCallback(maximumFloor, totalRoomLevel, totalsilverIncomePerSeconds, accumulateKnowhow, delegate {
+        StartCoroutine(ReturnToMainMenuWithCallback(maximumFloor, totalRoomLevel, totalSilverIncomePerSeconds, accumulateKnowhow, delegate {
             GenericSingleton<GameManager>.instance.userData.SetSuperBonusRate((float)GenericSingleton<ConstantValueManager>.instance["오픈빨 배율"]);
             GenericSingleton<GameManager>.instance.userData.superBonusTime = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime;
 
@@ -333,11 +333,11 @@ public class Business : MonoBehaviour
     System.Collections.IEnumerator ReturnToMainMenu(int floor, int level, BigInteger silverIncomePerSeconds, BigInteger knowhow)
     {
 		yield return new WaitForSeconds(3.0f);
-		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", "option_dialog_enabled", "false"));
+		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", DialogManager.optionDialogEnabledKey, "false"));
 		if(optionDialogEnabled) {
 			GenericSingleton<DialogManager>.instance.resetDialogs();
-			CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-            CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+			CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 		}
 		
         GenericSingleton<CloudPlayerPrefs>.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.AutoSave, null, delegate(bool success) {
@@ -361,11 +361,11 @@ public class Business : MonoBehaviour
     System.Collections.IEnumerator ReturnToMainMenuWithCallback(int floor, int level, BigInteger silverIncomePerSeconds, BigInteger knowhow, SimpleCallBack callback)
     {
 		yield return new WaitForSeconds(3.0f);
-		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", "option_dialog_enabled", "false"));
+		bool optionDialogEnabled = bool.Parse(CloudPlayerPrefs.GetString("play", DialogManager.optionDialogEnabledKey, "false"));
 		if(optionDialogEnabled) {
 			GenericSingleton<DialogManager>.instance.resetDialogs();
-			CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-            CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+			CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 		}
 		
         GenericSingleton<CloudPlayerPrefs>.instance.Save("play", CloudPlayerPrefs.PlayDataTopic.AutoSave, null, delegate(bool success) {

@@ -306,16 +306,16 @@ public class DialogManager : GenericSingleton<DialogManager>
             // dialog condition story flow
             if (dialog.Value.haveCompletedStories.Count > 0)
             {
-                var isNoneEmptyStory = true;
+                var allStoriesCompleted = true;
                 foreach (var story in dialog.Value.haveCompletedStories)
                 {
                     if (CloudPlayerPrefs.GetInt("play", "dialog_" + story + "_played", 0) == 0)
                     {
-                        isNoneEmptyStory = false;
+                        allStoriesCompleted = false;
                         break;
                     }
                 }
-                if (isNoneEmptyStory == false)
+                if (allStoriesCompleted == false)
                 {
                     continue;
                 }
@@ -374,16 +374,16 @@ public class DialogManager : GenericSingleton<DialogManager>
             // dialog condition current data (context)
             if (dialog.Value.conditions.states.Count > 0)
             {
-                var isNoneEmptyState = true;
+                var allStatesMet = true;
                 foreach (var state in dialog.Value.conditions.states)
                 {
                     if (GenericSingleton<ConditionChecker>.instance.run(state) == false)
                     {
-                        isNoneEmptyState = false;
+                        allStatesMet = false;
                         break;
                     }
                 }
-                if (isNoneEmptyState == false)
+                if (allStatesMet == false)
                 {
                     continue;
                 }
@@ -435,8 +435,6 @@ public class DialogManager : GenericSingleton<DialogManager>
             return;
         }
 
-        ActionConceptData action;
-
         var dialog = this.dialogs[id];
         var currentAction = dialog.actions[sequence];
 
@@ -472,26 +470,22 @@ public class DialogManager : GenericSingleton<DialogManager>
 
         lockPanel.enabled = true;
 
-        var back = string.IsNullOrEmpty(currentAction.background) == false;
-        backgroundImage.enabled = back;
+        backgroundImage.enabled = string.IsNullOrEmpty(currentAction.background) == false;
         backgroundImage.sprite = TextureManager.loadAtlasOfSprite(currentAction.background);
 
         switch (currentAction.type)
         {
             case ActionType.IllustrationScript:
                 blindImage.enabled = true;
-                action = currentAction as ActionIllustConceptData;
-                this.displayDialogIllust(action as ActionIllustConceptData, dialog);
+                this.displayDialogIllust(currentAction as ActionIllustConceptData, dialog);
                 break;
             case ActionType.DottedScript:
                 blindImage.enabled = true;
-                action = currentAction as ActionDotConceptData;
-                this.displayDialogDot(action as ActionDotConceptData, dialog);
+                this.displayDialogDot(currentAction as ActionDotConceptData, dialog);
                 break;
             case ActionType.Interaction:
                 blindImage.enabled = false;
-                action = currentAction as ActionInteractionConceptData;
-                this.displayDialogInteraction(action as ActionInteractionConceptData, dialog);
+                this.displayDialogInteraction(currentAction as ActionInteractionConceptData, dialog);
                 break;
         }
     }

@@ -194,7 +194,7 @@ public class FakeLoadingBar : MonoBehaviour
 		while (currentSignInRetryCount++ < maximumSignInRetryCount) 
         {
 			bool success = false;
-			yield return StartCoroutine (FireBaseHelper.instance.SignIn (delegate(bool success_) {
+			yield return StartCoroutine (FirebaseHelper.instance.SignIn (delegate(bool success_) {
 				success = success_;
 			}));
 			if (success) 
@@ -250,10 +250,10 @@ public class FakeLoadingBar : MonoBehaviour
             CloudPlayerPrefs.DeleteAll("play");
 		}
 
-		int currentMajor = 0, currentMinor = 0, currentMaintenance = 0, currentDistNum = 0, currentBuildNum = 0;
-		string currentDistIden = string.Empty;
-		bool versionCheck = parseVersionString(CloudPlayerPrefs.GetString("play", "saved_game_version", string.Empty), ref currentMajor, ref currentMinor, ref currentMaintenance, ref currentDistIden, ref currentDistNum, ref currentBuildNum);
-		processByVersion(currentBuildNum, versionCheck);
+		int savedMajor = 0, savedMinor = 0, savedMaintenance = 0, savedDistNum = 0, savedBuildNum = 0;
+		string savedDistIden = string.Empty;
+		bool versionCheck = parseVersionString(CloudPlayerPrefs.GetString("play", "saved_game_version", string.Empty), ref savedMajor, ref savedMinor, ref savedMaintenance, ref savedDistIden, ref savedDistNum, ref savedBuildNum);
+		processByVersion(savedBuildNum, versionCheck);
 
 		bool _bgmMute = bool.Parse(CloudPlayerPrefs.GetString("play", "option_BgmMute", false.ToString()));
 		GenericSingleton<BGMPlayer>.instance.Mute = _bgmMute;
@@ -272,8 +272,7 @@ public class FakeLoadingBar : MonoBehaviour
     private IEnumerator Faking()
 	{
 		beginTime = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime;
-        DateTime temp = beginTime.AddSeconds(waitTimeSec);
-        waitTimeTicks = temp.Subtract(beginTime).Ticks;
+        waitTimeTicks = beginTime.AddSeconds(waitTimeSec).Subtract(beginTime).Ticks;
 
         while(true)
 		{
@@ -359,13 +358,13 @@ public class FakeLoadingBar : MonoBehaviour
             {
                 if (GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfRoomsBought() == 0 && GenericSingleton<GameManager>.instance.userData.GetMaximumFloorOfPlantsBought() == 0) 
                 {
-                    CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-                    CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 				} 
                 else 
                 {
-                    CloudPlayerPrefs.SetString("play", "dialog_enabled", false.ToString());
-                    CloudPlayerPrefs.SetString("play", "option_dialog_enabled", true.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, false.ToString());
+                    CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, true.ToString());
 				}
 			}
 
@@ -386,8 +385,8 @@ public class FakeLoadingBar : MonoBehaviour
         {
             CloudPlayerPrefs.DeleteAll("play");
             GenericSingleton<GameManager>.instance.userData.InitData(true);
-            CloudPlayerPrefs.SetString("play", "dialog_enabled", true.ToString());
-            CloudPlayerPrefs.SetString("play", "option_dialog_enabled", false.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.dialogEnabledKey, true.ToString());
+            CloudPlayerPrefs.SetString("play", DialogManager.optionDialogEnabledKey, false.ToString());
 		}
 
         CloudPlayerPrefs.SetString("play", "saved_game_version", Application.version);

@@ -66,17 +66,15 @@ public class FlowText : MonoBehaviour
             builder.Append(new string(' ', blankCount));
         }
 
-        string combinationKeyworkString = builder.ToString();
-		text.text = combinationKeyworkString;
+        string combinationKeywordString = builder.ToString();
+		text.text = combinationKeywordString;
 
 		originPosition = text.rectTransform.anchoredPosition;
 		originPosition.x = 0;
 		moveToTextPositionAbsolutely(originPosition);
 
 		Vector2 initSize = text.rectTransform.sizeDelta;
-		float totalSize = 0;
-
-		totalSize = StringUtils.GetSizeOfWord(this.text, combinationKeyworkString);
+		float totalSize = StringUtils.GetSizeOfWord(this.text, combinationKeywordString);
 
 		text.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, totalSize);
 
@@ -109,7 +107,7 @@ public class FlowText : MonoBehaviour
                     this.superBonusText.text = bonusTimeText;
                 }
             }
-            moveToTextPositionReletively(-movingPosition * Time.deltaTime);
+            moveToTextPositionRelatively(-movingPosition * Time.deltaTime);
 
 			Vector2 currentPosition = text.rectTransform.anchoredPosition;
 
@@ -125,10 +123,10 @@ public class FlowText : MonoBehaviour
 		text.rectTransform.anchoredPosition = absolutePosition;
 	}
 
-	void moveToTextPositionReletively(Vector2 reletivePosition)
+	void moveToTextPositionRelatively(Vector2 relativePosition)
 	{
 		Vector2 currentPosition = text.rectTransform.anchoredPosition;
-		currentPosition += reletivePosition;
+		currentPosition += relativePosition;
 
 		text.rectTransform.anchoredPosition = currentPosition;
 	}

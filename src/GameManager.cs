@@ -26,7 +26,7 @@ public class GameManager : GenericSingleton<GameManager>
 
     #endregion Screen vars
 
-    #region Value Updanter vars
+    #region Value Updater vars
 
     [Space(10f)]
     [Header("Set Components")]
@@ -57,7 +57,7 @@ public class GameManager : GenericSingleton<GameManager>
     [HideInInspector]
     public readonly List<Plant> plants = new List<Plant>();
 
-    #endregion Value Updanter vars
+    #endregion Value Updater vars
 
     [HideInInspector]
     public const string advertisementAndroidGameId = "YOUR_ANDROID_ADS_GAME_ID";
@@ -178,7 +178,7 @@ public class GameManager : GenericSingleton<GameManager>
     //key For the inactive mode.
     private ScreenMode mode;
 
-    private int markettingBonusRateDurationSeconds;
+    private int marketingBonusRateDurationSeconds;
     private int superBonusRateDurationSeconds;
 
     public const bool testMode = false;
@@ -532,7 +532,7 @@ public class GameManager : GenericSingleton<GameManager>
         }
         ShowScreen(GameManager.ScreenMode.Splash);
 
-        markettingBonusRateDurationSeconds = 60 * (int)GenericSingleton<ConstantValueManager>.instance["마케팅 적용 시간(분)"];
+        marketingBonusRateDurationSeconds = 60 * (int)GenericSingleton<ConstantValueManager>.instance["마케팅 적용 시간(분)"];
         superBonusRateDurationSeconds = (int)GenericSingleton<ConstantValueManager>.instance["오픈빨 적용 시간(초)"];
         IsInit = true;
 
@@ -563,15 +563,15 @@ public class GameManager : GenericSingleton<GameManager>
 
             if (gameMainFlag == true)
             {
-                int now = (GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - DateTime.MinValue).Days;
-                if (userData.lastAttendanceDate < now)
+                int today = (GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - DateTime.MinValue).Days;
+                if (userData.lastAttendanceDate < today)
                 {
-                    userData.SetLastAttendanceDate(now);
+                    userData.SetLastAttendanceDate(today);
                     userData.AddCumulativeAttendanceCount(1);
                 }
-                else if (userData.lastAttendanceDate > now)
+                else if (userData.lastAttendanceDate > today)
                 {
-                    userData.SetLastAttendanceDate(now);
+                    userData.SetLastAttendanceDate(today);
                     userData.SetCumulativeAttendanceCount(1);
                 }
             }
@@ -667,7 +667,7 @@ public class GameManager : GenericSingleton<GameManager>
                     () =>
                     {
                         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick, false);
-                        StartCoroutine(GenericSingleton<FireBaseHelper>.instance.SignOut());
+                        StartCoroutine(GenericSingleton<FirebaseHelper>.instance.SignOut());
                         Application.Quit();
                     }
                 );
@@ -694,7 +694,7 @@ public class GameManager : GenericSingleton<GameManager>
         #region marketing, superAds Duration time
 
         {
-            bool flag = false;
+            bool marketingBonusExpired = false;
 
             // 마케팅 시간체크
             if (GenericSingleton<GameManager>.instance.userData.marketingAdsBonusRate > 1.0f)
@@ -702,10 +702,10 @@ public class GameManager : GenericSingleton<GameManager>
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.marketingAdsTime;
 
                 // 적용 기간만큼 지났으면 보너스 제거
-                if (ts.TotalSeconds >= markettingBonusRateDurationSeconds)
+                if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingAdsBonusRate(1.0f);
-                    flag = true;
+                    marketingBonusExpired = true;
                 }
             }
 
@@ -714,10 +714,10 @@ public class GameManager : GenericSingleton<GameManager>
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.marketingIdeaTime;
 
                 // 적용 기간만큼 지났으면 보너스 제거
-                if (ts.TotalSeconds >= markettingBonusRateDurationSeconds)
+                if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingIdeaBonusRate(1.0f);
-                    flag = true;
+                    marketingBonusExpired = true;
                 }
             }
 
@@ -726,14 +726,14 @@ public class GameManager : GenericSingleton<GameManager>
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.marketingGoldTime;
 
                 // 적용 기간만큼 지났으면 보너스 제거
-                if (ts.TotalSeconds >= markettingBonusRateDurationSeconds)
+                if (ts.TotalSeconds >= marketingBonusRateDurationSeconds)
                 {
                     GenericSingleton<GameManager>.instance.userData.SetMarketingGoldBonusRate(1.0f);
-                    flag = true;
+                    marketingBonusExpired = true;
                 }
             }
 
-            bool flag_SuperBonusRate = false;
+            bool superBonusExpired = false;
             if (GenericSingleton<GameManager>.instance.userData.superBonusRate > 1.0f)
             {
                 TimeSpan ts = GenericSingleton<GlobalTimeServerManager>.instance.GetRealTime - GenericSingleton<GameManager>.instance.userData.superBonusTime;
@@ -744,12 +744,12 @@ public class GameManager : GenericSingleton<GameManager>
                     GenericSingleton<GameManager>.instance.userData.SetSuperBonusRate(1.0f);
 
                     openBonusPanel.GetComponent<Animator>().SetBool("isOpened", false);
-                    flag_SuperBonusRate = true;
+                    superBonusExpired = true;
                 }
             }
 
             // 마케팅 Ads or Idea or Gold 가 만료되면?!?!?!
-            if(flag || flag_SuperBonusRate)
+            if(marketingBonusExpired || superBonusExpired)
             {
                 // 갱신해줘야 하더라 요놈들
                 foreach(var r in rooms)

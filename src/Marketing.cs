@@ -77,9 +77,7 @@ public class Marketing : MonoBehaviour
 
 		checkMarketingEnable();
 
-		float rateValue;
-
-		rateValue = GenericSingleton<GameManager>.instance.userData.marketingAdsBonusRate;
+		float rateValue = GenericSingleton<GameManager>.instance.userData.marketingAdsBonusRate;
 		if (1.0f < rateValue)
 		{
 			rollingAds.offset = slotStopOffsets[rateValue];
@@ -233,12 +231,12 @@ public class Marketing : MonoBehaviour
 		}
 		
 
-		if (Advertisement.IsReady("rewardedVideo"))
+		if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
 		{
-			ShowOptions so = new ShowOptions();
-			so.resultCallback = HandleShowResult;
+			ShowOptions options = new ShowOptions();
+			options.resultCallback = HandleShowResult;
 
-			Advertisement.Show("rewardedVideo", so);
+			Advertisement.Show(GameManager.advertisementRewardedVideoId, options);
 		}
 		else
 		{
@@ -320,12 +318,12 @@ public class Marketing : MonoBehaviour
 
 		popupReAds.SetActive(false);
 		
-		if (Advertisement.IsReady("rewardedVideo"))
+		if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
 		{
-			ShowOptions so = new ShowOptions();
-			so.resultCallback = HandleShowResult;
+			ShowOptions options = new ShowOptions();
+			options.resultCallback = HandleShowResult;
 
-			Advertisement.Show("rewardedVideo", so);
+			Advertisement.Show(GameManager.advertisementRewardedVideoId, options);
 		}
 		else
 		{

@@ -129,11 +129,10 @@ public class Purchase : MonoBehaviour
                 continue;
             }
 
-            BigInteger income = roomData.silverIncomePerSeconds;
-            incomePerSecondTotal += income;
+            incomePerSecondTotal += roomData.silverIncomePerSeconds;
         }
 
-        using (var etor = this.silverObjects.Select((silverObject, index) =>
+        using (var enumerator = this.silverObjects.Select((silverObject, index) =>
         {
             return new
             {
@@ -142,9 +141,9 @@ public class Purchase : MonoBehaviour
             };
         }).GetEnumerator())
         {
-            while (etor.MoveNext())
+            while (enumerator.MoveNext())
             {
-                var item = etor.Current;
+                var item = enumerator.Current;
 
                 IEnumerable<PurchaseConceptData> conceptSeq = this.concept.Values.Where(concept =>
                 {
@@ -324,7 +323,7 @@ public class Purchase : MonoBehaviour
     {
         GenericSingleton<EffectPlayer>.instance.Play(GenericSingleton<GameSetting>.instance.effectCommonClick);
 
-        if (Advertisement.IsReady("rewardedVideo"))
+        if (Advertisement.IsReady(GameManager.advertisementRewardedVideoId))
         {
             this.lockPanel.SetActive(true);
 
@@ -332,7 +331,7 @@ public class Purchase : MonoBehaviour
                 resultCallback = HandleShowResult
             };
 
-            Advertisement.Show("rewardedVideo", options);
+            Advertisement.Show(GameManager.advertisementRewardedVideoId, options);
         }
         else
         {
