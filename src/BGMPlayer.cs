@@ -1,7 +1,7 @@
 /*
  * Plays music through one AudioSource that it adds to its own GameObject on wake-up. Play restarts
- * that source with a given clip and loop flag, at normal pitch. PlayRandomizeSfx plays one clip from a set once, at
- * a random pitch. Mute, Volume and Clip read or write that source directly.
+ * that source with a given clip and loop flag, at normal pitch. PlayRandomizeSfx plays one clip from
+ * a set once, at a random pitch. Mute, Volume and Clip read or write that source directly.
  */
 using UnityEngine;
 

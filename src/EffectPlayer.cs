@@ -1,7 +1,7 @@
 /*
  * Plays sound effects through its own added AudioSource, using the same logic as the music player.
- * Play stops the current sound and starts a clip with the given loop flag, at normal pitch. PlayRandomizeSfx plays
- * one clip from a set once, at a random pitch.
+ * Play stops the current sound and starts a clip with the given loop flag, at normal pitch.
+ * PlayRandomizeSfx plays one clip from a set once, at a random pitch.
  */
 using UnityEngine;
 

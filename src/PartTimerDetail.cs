@@ -130,13 +130,9 @@ public class PartTimerDetail : MonoBehaviour
         lukSlider.value = pt.luck * 100 / 255f;
         proSlider.value = pt.skill * 100 / 255f;
 
-        BigInteger nowLevelExperience = 0;
-        BigInteger levelStartExperience = 0;
-        BigInteger levelNeedExperience = 0;
-
-        nowLevelExperience = pt.experience;
-        levelStartExperience = (BigInteger)pt.levelConcept.maximumExperience_ - (BigInteger)pt.levelConcept.needExperience_;
-        levelNeedExperience = pt.levelConcept.needExperience_;
+        BigInteger nowLevelExperience = pt.experience;
+        BigInteger levelStartExperience = (BigInteger)pt.levelConcept.maximumExperience_ - (BigInteger)pt.levelConcept.needExperience_;
+        BigInteger levelNeedExperience = pt.levelConcept.needExperience_;
 
         // EXP Bar Set
         expSlider.value = BigInteger.ToInt64((nowLevelExperience - levelStartExperience) * 10000 / levelNeedExperience) / 100f;
