@@ -96,6 +96,7 @@ public class ReportTests
         string device = Boot.NewDevice();
         Boot.Start(device);
         BuyRoomsAndPlants();
+        UnityEngine.Random.InitState(7);
         UnityHost.Advance(30f);
         Func<int> papers = () => Enumerable.Range(1, 10).Count(i => GameObject.Find(Floor1 + "1/Inside_State/Crap_Image_" + i));
         Assert.NotEqual(0, papers());
